@@ -1,0 +1,45 @@
+namespace SolverFoundation.Plugin.Cplex {
+	public class CplexStatistics {
+
+		int itcnt;
+
+		double obj;
+
+		int nrows;
+
+		int ncols;
+
+		public CplexStatistics(CplexSolver cplex) {
+			this.itcnt = cplex.IterationCount;
+			// Primal is the value of goal 0, so building this object requires at least one solved
+			// goal.
+			this.obj = cplex.GetSolutionValue(0).ToDouble();
+			this.nrows = cplex.RowCount;
+			this.ncols = cplex.VariableCount;
+		}
+
+		public int IterationCount {
+			get {
+				return itcnt;
+			}
+		}
+
+		public double Primal {
+			get {
+				return obj;
+			}
+		}
+
+		public int RowCount {
+			get {
+				return nrows;
+			}
+		}
+
+		public int VarCount {
+			get {
+				return this.ncols;
+			}
+		}
+	}
+}
