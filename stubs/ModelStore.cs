@@ -1,0 +1,132 @@
+// Stand-in for the engine behind the CPLEX APIs: one model store (columns with bounds and type,
+// linear rows, one objective) and one solve routine that hands the store to OR-Tools as an
+// MPModelProto, solved by GLOP for an LP and by SCIP when there are integer columns.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Google.OrTools.ModelBuilder;
+using Google.Protobuf;
+using ILOG.Concert;
+using OperationsResearch;
+
+namespace Stubs
+{
+    public enum Outcome { Optimal, Feasible, Infeasible, Unbounded, InfeasibleOrUnbounded, Unknown }
+
+    /// <summary>What one solve leaves: status, column values, row duals, objective and bound.</summary>
+    public class Solution
+    {
+        public Outcome Status = Outcome.Unknown;
+        public Dictionary<NumVar, double> X = new Dictionary<NumVar, double>();
+        public double[] Duals = new double[0];
+        public double Obj, Bound;
+        public bool Mip;
+
+        public bool HasSolution { get { return Status == Outcome.Optimal || Status == Outcome.Feasible; } }
+    }
+
+    public class ModelStore
+    {
+        public const double Infinity = 1e20;
+
+        public readonly List<NumVar> Cols = new List<NumVar>();
+        public readonly List<Row> Rows = new List<Row>();
+        public Objective Obj;
+        public readonly Dictionary<NumVar, double> Hint = new Dictionary<NumVar, double>();
+        public double TimeLimit = 1e75;
+
+        public bool IsMip { get { return Cols.Any(c => c.Integer); } }
+
+        public void Clear()
+        {
+            Cols.Clear();
+            Rows.Clear();
+            Obj = null;
+            Hint.Clear();
+        }
+
+        /// <summary>A bound of magnitude 1e20 or more is infinite.</summary>
+        public static double Bound(double b)
+        {
+            if (b >= Infinity) return double.PositiveInfinity;
+            if (b <= -Infinity) return double.NegativeInfinity;
+            return b;
+        }
+
+        /// <summary>The store as an OR-Tools model proto; columns referenced but not yet stored are added.</summary>
+        public MPModelProto ToProto(bool relax)
+        {
+            Dictionary<NumVar, int> index = new Dictionary<NumVar, int>();
+            foreach (NumVar v in Cols) index[v] = index.Count;
+            IEnumerable<NumVar> used = Rows.SelectMany(r => r.Vars);
+            if (Obj != null) used = used.Concat(Obj.Expr.Vars);
+            foreach (NumVar v in used.ToList())
+                if (!index.ContainsKey(v)) { index[v] = index.Count; Cols.Add(v); }
+
+            MPModelProto p = new MPModelProto { Maximize = Obj != null && Obj.Maximize };
+            foreach (NumVar v in Cols)
+                p.Variable.Add(new MPVariableProto { LowerBound = Bound(v.LB), UpperBound = Bound(v.UB), IsInteger = v.Integer && !relax, Name = v.Name ?? "" });
+            if (Obj != null)
+            {
+                for (int k = 0; k < Obj.Expr.Vars.Count; k++)
+                    p.Variable[index[Obj.Expr.Vars[k]]].ObjectiveCoefficient += Obj.Expr.Coefs[k];
+                p.ObjectiveOffset = Obj.Expr.Constant;
+            }
+            foreach (Row r in Rows)
+            {
+                MPConstraintProto c = new MPConstraintProto { LowerBound = Bound(r.Lo), UpperBound = Bound(r.Hi) };
+                for (int k = 0; k < r.Vars.Length; k++) { c.VarIndex.Add(index[r.Vars[k]]); c.Coefficient.Add(r.Coefs[k]); }
+                p.Constraint.Add(c);
+            }
+            if (Hint.Count > 0 && !relax)
+            {
+                p.SolutionHint = new PartialVariableAssignment();
+                foreach (KeyValuePair<NumVar, double> h in Hint)
+                    if (index.ContainsKey(h.Key)) { p.SolutionHint.VarIndex.Add(index[h.Key]); p.SolutionHint.VarValue.Add(h.Value); }
+            }
+            return p;
+        }
+
+        /// <summary>The one solve routine: GLOP for an LP, SCIP for a MIP (or when the proto needs it).</summary>
+        public Solution Solve(bool relax = false)
+        {
+            MPModelProto p = ToProto(relax);
+            bool scip = p.Variable.Any(v => v.IsInteger) || p.GeneralConstraint.Count > 0;
+            string file = Path.GetTempFileName();
+            Model model = new Model();
+            try
+            {
+                File.WriteAllBytes(file, p.ToByteArray());
+                model.Helper.ReadModelFromProtoFile(file);
+            }
+            finally { File.Delete(file); }
+
+            Solver solver = new Solver(scip ? "scip" : "glop");
+            if (TimeLimit < 1e20) solver.SetTimeLimitInSeconds(TimeLimit);
+            SolveStatus st = solver.Solve(model);
+
+            Solution s = new Solution { Mip = scip };
+            switch (st)
+            {
+                case SolveStatus.OPTIMAL: s.Status = Outcome.Optimal; break;
+                case SolveStatus.FEASIBLE: s.Status = Outcome.Feasible; break;
+                case SolveStatus.INFEASIBLE: s.Status = Outcome.Infeasible; break;
+                case SolveStatus.UNBOUNDED: s.Status = Outcome.Unbounded; break;
+                default: s.Status = solver.HasSolution() ? Outcome.Feasible : Outcome.Unknown; break;
+            }
+            if (s.HasSolution)
+            {
+                for (int j = 0; j < Cols.Count; j++) s.X[Cols[j]] = solver.Value(model.VarFromIndex(j));
+                s.Obj = solver.ObjectiveValue;
+                s.Bound = scip ? solver.BestObjectiveBound : s.Obj;
+                if (!scip)
+                {
+                    s.Duals = new double[Rows.Count];
+                    for (int i = 0; i < Rows.Count; i++) s.Duals[i] = solver.DualValue(model.ConstraintFromIndex(i));
+                }
+            }
+            return s;
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Tests
+{
+    public class FinalCodeTests
+    {
+        [Fact]
+        public void SolvesTheSampleToItsTrueMinimum()
+        {
+            string dir = Run.NewDir();
+            string output = Run.Program("001_finalCode", dir, "sample.txt");
+            Assert.Contains("UB: 4", output);
+            Assert.Contains("LB: 4", output);
+            Assert.Contains("gap: 0", output);
+            Assert.Contains("Time Elapsed: ", output);
+            Assert.StartsWith("sample.txt", Run.Result(dir, "fcResults.txt"));
+            Assert.StartsWith("sample.txt: ", Run.Result(dir, "fcTimes.txt"));
+        }
+
+        [Fact]
+        public void RandomGenerateWritesNumbersAndTheirMean()
+        {
+            string dir = Run.NewDir(null);
+            string output = Run.Program("005_RandomGenerate", dir);
+            double[] numbers = File.ReadAllLines(Path.Combine(dir, @"C:\RunResults\\RandNums.txt")).Select(double.Parse).ToArray();
+            Assert.Equal(100000, numbers.Length);
+            Assert.All(numbers, n => Assert.True(n >= 0 && n < 1));
+            double mean = double.Parse(output.Split(':')[1].Trim(), CultureInfo.CurrentCulture);
+            Assert.Equal(numbers.Average(), mean, 10);
+        }
+    }
+}
