@@ -16,8 +16,8 @@ namespace Tests
             Assert.Contains("LB: 4", output);
             Assert.Contains("gap: 0", output);
             Assert.Contains("Time Elapsed: ", output);
-            Assert.StartsWith("sample.txt", Run.Result(dir, "fcResults.txt"));
-            Assert.StartsWith("sample.txt: ", Run.Result(dir, "fcTimes.txt"));
+            Assert.StartsWith("sample.txt", Run.Result(dir, @"C:\RunResults\\fcResults.txt"));
+            Assert.StartsWith("sample.txt: ", Run.Result(dir, @"C:\RunResults\\fcTimes.txt"));
         }
 
         [Fact]

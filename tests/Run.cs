@@ -36,7 +36,23 @@ namespace Tests
 
         public static string Result(string dir, string name)
         {
-            return File.ReadAllText(Path.Combine(dir, @"C:\RunResults\\" + name));
+            return File.ReadAllText(Path.Combine(dir, name));
+        }
+    }
+}
+
+namespace Tests
+{
+    /// <summary>In-process tests that open C:\IMRT\\ files need the working directory: they run
+    /// one at a time in this collection.</summary>
+    [Xunit.CollectionDefinition("working directory", DisableParallelization = true)]
+    public class WorkingDirectory
+    {
+        public static string Enter(string matrix = Run.Sample)
+        {
+            string dir = Run.NewDir(matrix);
+            Directory.SetCurrentDirectory(dir);
+            return dir;
         }
     }
 }
