@@ -88,6 +88,50 @@ namespace Stubs
             return p;
         }
 
+        /// <summary>
+        /// The conflict of an infeasible model, found by a deletion filter: the candidate groups (rows
+        /// and column bounds) are tried lowest preference first; a group whose removal leaves the
+        /// model infeasible stays removed and is excluded, the rest are members. A group of bounds
+        /// that are already infinite is excluded without a solve. Everything else stays in the
+        /// model, and all is put back at the end. Returns null when the model is feasible.
+        /// </summary>
+        public bool[] RefineConflict(IList<IConstraint[]> groups, double[] prefs)
+        {
+            if (Solve().HasSolution) return null;
+            bool[] member = new bool[groups.Count];
+            List<Action> undo = new List<Action>();
+            foreach (int g in Enumerable.Range(0, groups.Count).OrderBy(i => prefs[i]))
+            {
+                if (groups[g].All(IsInfiniteBound)) continue;
+                int mark = undo.Count;
+                foreach (IConstraint c in groups[g]) undo.Add(Drop(c));
+                if (!Solve().HasSolution) continue;
+                for (int k = undo.Count - 1; k >= mark; k--) undo[k]();
+                undo.RemoveRange(mark, undo.Count - mark);
+                member[g] = true;
+            }
+            for (int k = undo.Count - 1; k >= 0; k--) undo[k]();
+            return member;
+        }
+
+        private static bool IsInfiniteBound(IConstraint c)
+        {
+            BoundConstraint b = c as BoundConstraint;
+            return b != null && double.IsInfinity(Bound(b.Upper ? b.Var.UB : -b.Var.LB));
+        }
+
+        /// <summary>Takes a row or bound out of the model; the action puts it back.</summary>
+        private Action Drop(IConstraint c)
+        {
+            BoundConstraint b = c as BoundConstraint;
+            if (b != null && b.Upper) { double ub = b.Var.UB; b.Var.UB = double.PositiveInfinity; return () => b.Var.UB = ub; }
+            if (b != null) { double lb = b.Var.LB; b.Var.LB = double.NegativeInfinity; return () => b.Var.LB = lb; }
+            int at = Rows.IndexOf((Row)c);
+            if (at < 0) return () => { };
+            Rows.RemoveAt(at);
+            return () => Rows.Insert(at, (Row)c);
+        }
+
         /// <summary>The one solve routine: GLOP for an LP, SCIP for a MIP (or when the proto needs it).</summary>
         public Solution Solve(bool relax = false)
         {
