@@ -31,5 +31,23 @@ namespace Tests
             double mean = double.Parse(output.Split(':')[1].Trim(), CultureInfo.CurrentCulture);
             Assert.Equal(numbers.Average(), mean, 10);
         }
+
+        [Fact]
+        public void BranchAndCutFromRandomNumbersOf005()
+        {
+            string dir = Run.NewDir();
+            Run.Program("005_RandomGenerate", dir);
+            File.Copy(Path.Combine(dir, @"C:\RunResults\\RandNums.txt"), Path.Combine(dir, @"C:\IMRT\\RandNums2.txt"));
+            string output = Run.Program("006_finalCode", dir, "sample.txt");
+            Assert.Contains("GreedyHeu: ", output);
+            Assert.Contains("UB: 4 \n", output);
+            Assert.Contains("LB: 4\n", output);
+            Assert.Contains("gap: 0\n", output);
+            Assert.Contains("Number of RefConf cuts: ", output);
+            Assert.Matches(@"infeas #: [1-9]", output);
+            Assert.Contains("Time Elapsed: ", output);
+            Assert.Contains("UB: 4", Run.Result(dir, @"C:\RunResults\\fcResults.txt"));
+            Assert.StartsWith("sample.txt: ", Run.Result(dir, @"C:\RunResults\\fcTimes.txt"));
+        }
     }
 }
