@@ -79,18 +79,42 @@ namespace ILOG.Concert
     /// <summary>A linear row lo &lt;= sum coef*var &lt;= hi that copies its terms when made.</summary>
     public class Row : IRange
     {
-        public readonly NumVar[] Vars;
-        public readonly double[] Coefs;
+        public readonly LinearExpr Expr = new LinearExpr();
         public double Lo, Hi;
-        public string Name;
+        public char Sense = 'R';
 
         public Row(double lo, LinearExpr e, double hi)
         {
-            Vars = e.Vars.ToArray();
-            Coefs = e.Coefs.ToArray();
+            Expr.Vars.AddRange(e.Vars);
+            Expr.Coefs.AddRange(e.Coefs);
             Lo = lo - e.Constant;
             Hi = hi - e.Constant;
         }
+
+        /// <summary>Sets the coefficient of a column, adding or removing its term.</summary>
+        public void SetCoef(NumVar v, double c)
+        {
+            int k = Expr.Vars.IndexOf(v);
+            if (k >= 0 && c == 0) { Expr.Vars.RemoveAt(k); Expr.Coefs.RemoveAt(k); }
+            else if (k >= 0) Expr.Coefs[k] = c;
+            else if (c != 0) Expr.AddTerm(c, v);
+        }
+    }
+
+    /// <summary>A row with quadratic terms: lo &lt;= linear + sum q*var1*var2 &lt;= hi.</summary>
+    public class QRow : Row
+    {
+        public readonly List<NumVar> Q1 = new List<NumVar>(), Q2 = new List<NumVar>();
+        public readonly List<double> QCoefs = new List<double>();
+
+        public QRow(double lo, LinearExpr e, double hi) : base(lo, e, hi) { }
+    }
+
+    /// <summary>A special ordered set of type 1 or 2 with its weights.</summary>
+    public class SosSet : IConstraint
+    {
+        public bool Type2;
+        public readonly LinearExpr Members = new LinearExpr();
     }
 
     /// <summary>A column's lower or upper bound seen as a constraint (for conflict refinement).</summary>

@@ -143,7 +143,7 @@ namespace ILOG.CPLEX
             foreach (Row r in store.Rows)
             {
                 double a = 0;
-                for (int k = 0; k < r.Vars.Length; k++) a += r.Coefs[k] * at(r.Vars[k]);
+                for (int k = 0; k < r.Expr.Vars.Count; k++) a += r.Expr.Coefs[k] * at(r.Expr.Vars[k]);
                 if (a < ModelStore.Bound(r.Lo) - tol || a > ModelStore.Bound(r.Hi) + tol) return;
             }
             double obj = 0;

@@ -1,6 +1,7 @@
-// Stand-in for the engine behind the CPLEX APIs: one model store (columns with bounds and type,
-// linear rows, one objective) and one solve routine that hands the store to OR-Tools as an
-// MPModelProto, solved by GLOP for an LP and by SCIP when there are integer columns.
+// Stand-in for the engine behind both CPLEX APIs (Concert and the callable library): one model
+// store (columns with bounds and type, linear and quadratic rows, SOS sets, one objective) and one
+// solve routine that hands the store to OR-Tools as an MPModelProto, solved by GLOP for an LP and
+// by SCIP when there are integer columns, quadratic rows or SOS sets.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -32,7 +33,11 @@ namespace Stubs
 
         public readonly List<NumVar> Cols = new List<NumVar>();
         public readonly List<Row> Rows = new List<Row>();
+        public readonly List<QRow> QRows = new List<QRow>();
+        public readonly List<SosSet> Sos = new List<SosSet>();
         public Objective Obj;
+        /// <summary>Extra text for the solver (the simplex choice of the callable library).</summary>
+        public string SolverParameters = "";
         public readonly Dictionary<NumVar, double> Hint = new Dictionary<NumVar, double>();
         public double TimeLimit = 1e75;
 
@@ -42,6 +47,8 @@ namespace Stubs
         {
             Cols.Clear();
             Rows.Clear();
+            QRows.Clear();
+            Sos.Clear();
             Obj = null;
             Hint.Clear();
         }
@@ -59,7 +66,7 @@ namespace Stubs
         {
             Dictionary<NumVar, int> index = new Dictionary<NumVar, int>();
             foreach (NumVar v in Cols) index[v] = index.Count;
-            IEnumerable<NumVar> used = Rows.SelectMany(r => r.Vars);
+            IEnumerable<NumVar> used = Rows.SelectMany(r => r.Expr.Vars);
             if (Obj != null) used = used.Concat(Obj.Expr.Vars);
             foreach (NumVar v in used.ToList())
                 if (!index.ContainsKey(v)) { index[v] = index.Count; Cols.Add(v); }
@@ -76,8 +83,21 @@ namespace Stubs
             foreach (Row r in Rows)
             {
                 MPConstraintProto c = new MPConstraintProto { LowerBound = Bound(r.Lo), UpperBound = Bound(r.Hi) };
-                for (int k = 0; k < r.Vars.Length; k++) { c.VarIndex.Add(index[r.Vars[k]]); c.Coefficient.Add(r.Coefs[k]); }
+                for (int k = 0; k < r.Expr.Vars.Count; k++) { c.VarIndex.Add(index[r.Expr.Vars[k]]); c.Coefficient.Add(r.Expr.Coefs[k]); }
                 p.Constraint.Add(c);
+            }
+            foreach (QRow r in QRows)
+            {
+                MPQuadraticConstraint q = new MPQuadraticConstraint { LowerBound = Bound(r.Lo), UpperBound = Bound(r.Hi) };
+                for (int k = 0; k < r.Expr.Vars.Count; k++) { q.VarIndex.Add(index[r.Expr.Vars[k]]); q.Coefficient.Add(r.Expr.Coefs[k]); }
+                for (int k = 0; k < r.QCoefs.Count; k++) { q.Qvar1Index.Add(index[r.Q1[k]]); q.Qvar2Index.Add(index[r.Q2[k]]); q.Qcoefficient.Add(r.QCoefs[k]); }
+                p.GeneralConstraint.Add(new MPGeneralConstraintProto { QuadraticConstraint = q });
+            }
+            foreach (SosSet set in Sos)
+            {
+                MPSosConstraint c = new MPSosConstraint { Type = set.Type2 ? MPSosConstraint.Types.Type.Sos2 : MPSosConstraint.Types.Type.Sos1Default };
+                for (int k = 0; k < set.Members.Vars.Count; k++) { c.VarIndex.Add(index[set.Members.Vars[k]]); c.Weight.Add(set.Members.Coefs[k]); }
+                p.GeneralConstraint.Add(new MPGeneralConstraintProto { SosConstraint = c });
             }
             if (Hint.Count > 0 && !relax)
             {
@@ -126,10 +146,17 @@ namespace Stubs
             BoundConstraint b = c as BoundConstraint;
             if (b != null && b.Upper) { double ub = b.Var.UB; b.Var.UB = double.PositiveInfinity; return () => b.Var.UB = ub; }
             if (b != null) { double lb = b.Var.LB; b.Var.LB = double.NegativeInfinity; return () => b.Var.LB = lb; }
-            int at = Rows.IndexOf((Row)c);
+            if (c is SosSet) return Remove(Sos, (SosSet)c);
+            if (c is QRow) return Remove(QRows, (QRow)c);
+            return Remove(Rows, (Row)c);
+        }
+
+        private static Action Remove<T>(List<T> list, T item)
+        {
+            int at = list.IndexOf(item);
             if (at < 0) return () => { };
-            Rows.RemoveAt(at);
-            return () => Rows.Insert(at, (Row)c);
+            list.RemoveAt(at);
+            return () => list.Insert(at, item);
         }
 
         /// <summary>The one solve routine: GLOP for an LP, SCIP for a MIP (or when the proto needs it).</summary>
@@ -137,27 +164,26 @@ namespace Stubs
         {
             MPModelProto p = ToProto(relax);
             bool scip = p.Variable.Any(v => v.IsInteger) || p.GeneralConstraint.Count > 0;
-            string file = Path.GetTempFileName();
-            Model model = new Model();
-            try
-            {
-                File.WriteAllBytes(file, p.ToByteArray());
-                model.Helper.ReadModelFromProtoFile(file);
-            }
-            finally { File.Delete(file); }
-
-            Solver solver = new Solver(scip ? "scip" : "glop");
-            if (TimeLimit < 1e20) solver.SetTimeLimitInSeconds(TimeLimit);
-            SolveStatus st = solver.Solve(model);
-
+            Model model;
+            Solver solver = Run(p, scip, out model);
             Solution s = new Solution { Mip = scip };
-            switch (st)
+            switch (solver.Solve(model))
             {
                 case SolveStatus.OPTIMAL: s.Status = Outcome.Optimal; break;
                 case SolveStatus.FEASIBLE: s.Status = Outcome.Feasible; break;
                 case SolveStatus.INFEASIBLE: s.Status = Outcome.Infeasible; break;
                 case SolveStatus.UNBOUNDED: s.Status = Outcome.Unbounded; break;
                 default: s.Status = solver.HasSolution() ? Outcome.Feasible : Outcome.Unknown; break;
+            }
+            if (s.Status == Outcome.Infeasible && p.Variable.Any(v => v.ObjectiveCoefficient != 0))
+            {
+                // GLOP's presolve reports an unbounded LP as infeasible: a model that is feasible
+                // without its objective is unbounded.
+                foreach (MPVariableProto v in p.Variable) v.ObjectiveCoefficient = 0;
+                Model plain;
+                Solver check = Run(p, scip, out plain);
+                check.Solve(plain);
+                if (check.HasSolution()) s.Status = Outcome.Unbounded;
             }
             if (s.HasSolution)
             {
@@ -171,6 +197,23 @@ namespace Stubs
                 }
             }
             return s;
+        }
+
+        /// <summary>Loads the proto into an OR-Tools model and sets up its solver.</summary>
+        private Solver Run(MPModelProto p, bool scip, out Model model)
+        {
+            string file = Path.GetTempFileName();
+            model = new Model();
+            try
+            {
+                File.WriteAllBytes(file, p.ToByteArray());
+                model.Helper.ReadModelFromProtoFile(file);
+            }
+            finally { File.Delete(file); }
+            Solver solver = new Solver(scip ? "scip" : "glop");
+            if (TimeLimit < 1e20) solver.SetTimeLimitInSeconds(TimeLimit);
+            if (!scip && SolverParameters != "") solver.SetSolverSpecificParameters(SolverParameters);
+            return solver;
         }
     }
 }

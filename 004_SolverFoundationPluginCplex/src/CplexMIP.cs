@@ -11,24 +11,6 @@ namespace SolverFoundation.Plugin.Cplex
 		public static int [] map = new int [] { 1,2,3 };
 		}
 
-	/// <summary>
-	/// How CPLEX should order integer variables (for minimizing node evaluations). This enum is not
-	/// always used as the CPLEX default (pseudocost values) overrides it.
-	/// </summary>
-	public enum Ordering : int {
-		/// <summary>
-		/// Cyclic with a possibility (randomp) to break ties in a circular-fashion round robin
-		/// </summary>
-		CyclicRoundRobin = 1,
-		/// <summary>
-		/// Order variables according to a priority list
-		/// </summary>
-		PriorityList = 2,
-		/// <summary>
-		/// Use CPLEX defaults to order integer variables (using pseudocost values)
-		/// </summary>
-		CPLEXDefault = 3,
-		}
 
 	/// <summary>
 	/// Options that control how the Mixed Integer Linear Programming solver works.

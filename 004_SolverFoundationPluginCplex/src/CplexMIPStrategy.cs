@@ -3,21 +3,6 @@ using ILOG.CPLEX;
 
 namespace SolverFoundation.Plugin.Cplex
 {
-    /// <summary>
-    /// What kind of CPLEX Branching algirithm should we run?
-    /// </summary>
-    public enum BranchFirst : int
-    {
-        /// <summary>
-        /// Standard Branching Algorithm
-        /// </summary>
-        Down = +1,
-
-        /// <summary>
-        /// Up Branching Algorithm
-        /// </summary>
-        Up = -1,
-    }
 
     public enum PrimalDual : int
     {
@@ -47,115 +32,8 @@ namespace SolverFoundation.Plugin.Cplex
         Barrier = 5,
     }
 
-    public enum NodeSelection : int
-    {
-        /// <summary>
-        /// Depth First
-        /// </summary>
-        DepthFirst = 0,
 
-        /// <summary>
-        /// Best Bound
-        /// </summary>
-        BestBound = 1,
 
-        /// <summary>
-        /// Best Estimate: Expected to improve integral solutions quicker than best bound
-        /// </summary>
-        BestEstimate = 2,
-
-        /// <summary>
-        /// Alternative Best Estimate
-        /// </summary>
-        AlternativeBestEstimate = 3,
-
-    }
-
-    public enum VariableSelection : int
-    {
-        /// <summary>
-        /// CPLEX to choose 
-        /// </summary>
-        Automatic = 0,
-
-        /// <summary>
-        /// Select variable with greatest integer infeasibility
-        /// </summary>
-        MaximumInfeasibility = 1,
-
-        /// <summary>
-        /// Choose Variable with largest pseduocost
-        /// </summary>
-        PseudoCost = 2,
-
-        /// <summary>
-        /// Combine maximum infeasibility and pseduocost
-        /// </summary>
-        Combine = 3,
-
-        /// <summary>
-        /// Solver decides
-        /// </summary>
-        Solver = 4,
-    }
-
-    public enum AlgorithmKind : int
-    {
-        /// <summary>
-        /// CPLEX to choose algorithm
-        /// </summary>
-        Automatic = 0,
-
-        /// <summary>
-        /// Barrier Optimizer
-        /// </summary>
-        Barrier = 4,
-
-        /// <summary>
-        /// Concurrent Optimizer
-        /// </summary>
-        Concurrent = 6,
-
-        /// <summary>
-        /// Dual Simplex Optimizer
-        /// </summary>
-        Dual = 2,
-
-        /// <summary>
-        /// Dual Simplex Optimizer for sub MIP's
-        /// </summary>
-        SubMIPDual = 8,
-
-        /// <summary>
-        /// Specific behavior for sub MIP's calling priaml simplex first
-        /// </summary>
-        SubMIPStart = 9,
-
-        /// <summary>
-        /// Network Optimizer
-        /// </summary>
-        Network = 5,
-
-        /// <summary>
-        /// No algorithm
-        /// </summary>
-        None = 7,
-
-        /// <summary>
-        /// Primal Simplex Optimizer
-        /// </summary>
-        Primal = 1,
-
-        /// <summary>
-        /// Quadratic Constrained Program Optimizer
-        /// </summary>
-        QCPBarrier = 11,
-
-        /// <summary>
-        /// MIP pure network flow
-        /// </summary>
-        NetworkBarrier = 10,
-    }
 
 	/// <summary>
 	/// Groups the branch-and-bound search settings; each field wraps one numeric engine parameter

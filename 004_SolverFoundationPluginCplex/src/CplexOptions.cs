@@ -642,4 +642,24 @@ namespace SolverFoundation.Plugin.Cplex {
       // <summary>Map for manifest constants values of type 'VariableSelection'</summary>
       public static int[] map = { -1, 0, 1, 2, 3, 4 };
     } // Internal constants class: _VariableSelection
+  internal static class _AlgorithmKind {
+      // <summary>Map for manifest constants values of type 'AlgorithmKind'</summary>
+      public static int[] map = { -1, 0, 1, 2, 3, 4, 5, 6 };
+    } // Internal constants class: _AlgorithmKind
+  internal static class _AutoOffOn {
+      // <summary>Map for manifest constants values of type 'AutoOffOn'</summary>
+      public static int[] map = { -1, 0, 1 };
+    } // Internal constants class: _AutoOffOn
+  internal static class _PresolveDual {
+      // <summary>Map for manifest constants values of type 'PresolveDual'</summary>
+      public static int[] map = { -1, 0, 1 };
+    } // Internal constants class: _PresolveDual
+  internal static class _OffOn {
+      // <summary>Map for manifest constants values of type 'OffOn'</summary>
+      public static int[] map = { 0, 1 };
+    } // Internal constants class: _OffOn
+  internal static class _Reduction {
+      // <summary>Map for manifest constants values of type 'Reduction'</summary>
+      public static int[] map = { 3, 2, 1, 0 };
+    } // Internal constants class: _Reduction
 } // namespace SolverFoundation.Plugin.Cplex

@@ -10,32 +10,6 @@ namespace SolverFoundation.Plugin.Cplex
 		public static int [] map = new int [] { 0,1,2,3,4 };
 	}
 
-	public enum Write : int {
-		/// <summary>
-		/// Same as BinaryNumberOnlyNonCoefficient.
-		/// </summary>
-		BinaryNumberOnly           = 0,
-		
-		/// <summary>
-		/// Same as BinaryNonCoefficient.
-		/// </summary>
-		Binary                     = 1,
-		
-		/// <summary>
-		/// Same as TextNumberOnlyNonCoefficient.
-		/// </summary>
-		TextNumberOnly             = 2,
-		
-		/// <summary>
-		/// Same as TextNonCoefficient.
-		/// </summary>
-		Text                       = 3,
-		
-		/// <summary>
-		/// Same as TextNumberOnlyNonCoefficient.
-		/// </summary>
-		TextAlways                 = 4,
-		}
 
 	/// <summary>
 	/// Options that control the files CPLEX writes.
