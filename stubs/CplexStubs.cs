@@ -543,6 +543,8 @@ namespace ILOG.CPLEX
             e.Write(3, "Stand-in " + method + " solve of " + p.Type + ": " + p.Store.Cols.Count + " columns, " + p.Store.Rows.Count + " rows.\n");
             p.Method = (int)e.Params[mip ? 2026 : 2025] == (int)CPXAlgorithms.CPX_ALG_PRIMAL ? (int)CPXAlgorithms.CPX_ALG_PRIMAL : (int)CPXAlgorithms.CPX_ALG_DUAL;
             p.Sol = new Solution();
+            if (mip && p.Store.Hint.Count > 0) e.Write(3, "MIP start of " + p.Store.Hint.Count + " values handed to OR-Tools as a hint.\n");
+            if (p.Cstat != null) e.Write(3, "Advanced basis of " + p.Cstat.Length + " columns given.\n");
             if (Abort(env, e, 0))
                 p.Stat = mip ? 114 : 13;
             else

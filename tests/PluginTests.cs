@@ -31,7 +31,8 @@ namespace Tests
         public void ExampleSolvesItsLPAndMIP()
         {
             string output = Run.Program("example", Run.NewDir(null));
-            Assert.Matches(@"LP: Optimal, x = 3, y = (1|0\.99999\d*), goal = 11\n", output);
+            Assert.Contains("LP: Optimal, x = 3, y = 1, goal = 11\n", output);
+            Assert.Contains("duals: r1 = 2, r2 = 0\n", output);
             Assert.Contains("MIP: Optimal, x = 2.5, y = 1, goal = 9.5", output);
         }
 

@@ -6,8 +6,8 @@ using SolverFoundation.Plugin.Cplex;
 namespace Example
 {
     /// <summary>
-    /// A host of the plug-in: builds max 3x + 2y over x + y &lt;= 4, x + 3y &lt;= 6, 0 &lt;= x &lt;= 3,
-    /// y &gt;= 0, solves it as an LP, then with y integral in x + 3y &lt;= 5.5 as a MIP.
+    /// A host of the plug-in: builds max 3x + 2y over x + y &lt;= 4, x + 3y &lt;= 7, 0 &lt;= x &lt;= 3,
+    /// y &gt;= 0, solves it as an LP with its row duals, then with y integral in x + 3y &lt;= 5.5 as a MIP.
     /// </summary>
     class Program
     {
@@ -27,12 +27,16 @@ namespace Example
             model.AddRow("r2", out r2);
             model.SetCoefficient(r2, x, 1);
             model.SetCoefficient(r2, y, 3);
-            model.SetBounds(r2, Rational.NegativeInfinity, 6);
+            model.SetBounds(r2, Rational.NegativeInfinity, 7);
             model.AddRow("profit", out goal);
             model.SetCoefficient(goal, x, 3);
             model.SetCoefficient(goal, y, 2);
             model.AddGoal(goal, 0, false);
-            Print("LP", solver.Solve(new CplexParams()), x, y);
+            CplexParams lp = new CplexParams();
+            lp.GetSensitivityReport = true;
+            Print("LP", solver.Solve(lp), x, y);
+            ILinearSolverSensitivityReport report = (ILinearSolverSensitivityReport)solver.GetReport(LinearSolverReportType.Sensitivity);
+            Console.WriteLine("duals: r1 = {0}, r2 = {1}", R(report.GetDualValue(r1)), R(report.GetDualValue(r2)));
 
             model.SetBounds(r2, Rational.NegativeInfinity, 5.5);
             model.SetIntegrality(y, true);
@@ -42,7 +46,13 @@ namespace Example
         static void Print(string name, ILinearSolution solution, int x, int y)
         {
             Console.WriteLine("{0}: {1}, x = {2}, y = {3}, goal = {4}", name, solution.Result,
-                solution.GetValue(x), solution.GetValue(y), solution.GetSolutionValue(0));
+                R(solution.GetValue(x)), R(solution.GetValue(y)), R(solution.GetSolutionValue(0)));
+        }
+
+        /// <summary>Rounded to 6 decimals for printing (and -0 printed as 0).</summary>
+        static double R(Rational r)
+        {
+            return Math.Round(r.ToDouble(), 6) + 0.0;
         }
     }
 }

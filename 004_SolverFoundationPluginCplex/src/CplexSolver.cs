@@ -1004,8 +1004,8 @@ namespace SolverFoundation.Plugin.Cplex
             // one.
             call(CplexStubs.CPXsetdefaults(_env));
             param.apply(_env);
-            call(CplexStubs.CPXsetintparam(_env, (int)CPXIntParams.CPX_PARAM_STARTALG, (int)param.MIP.Strategy.StartAlgorithm));
-            call(CplexStubs.CPXsetintparam(_env, (int)CPXIntParams.CPX_PARAM_SUBALG, (int)param.MIP.Strategy.StartAlgorithm));
+            call(CplexStubs.CPXsetintparam(_env, (int)CPXIntParams.CPX_PARAM_STARTALG, OneParam.enum2int(_AlgorithmKind.map, (int)param.MIP.Strategy.StartAlgorithm)));
+            call(CplexStubs.CPXsetintparam(_env, (int)CPXIntParams.CPX_PARAM_SUBALG, OneParam.enum2int(_AlgorithmKind.map, (int)param.MIP.Strategy.StartAlgorithm)));
             if (param.TimeLimit > 0 && param.TimeLimit < int.MaxValue)
             {
                 // TimeLimit is in milliseconds while the engine takes seconds; for example 2500
