@@ -50,8 +50,6 @@ namespace ILOG.Concert
         {
             LB = lb; UB = ub; Integer = integer; Name = name;
         }
-
-        public override string ToString() { return Name; }
     }
 
     /// <summary>A linear expression: terms and a constant.</summary>

@@ -22,7 +22,6 @@ namespace Stubs
         public Dictionary<NumVar, double> X = new Dictionary<NumVar, double>();
         public double[] Duals = new double[0];
         public double Obj, Bound;
-        public bool Mip;
 
         public bool HasSolution { get { return Status == Outcome.Optimal || Status == Outcome.Feasible; } }
     }
@@ -40,8 +39,6 @@ namespace Stubs
         public string SolverParameters = "";
         public readonly Dictionary<NumVar, double> Hint = new Dictionary<NumVar, double>();
         public double TimeLimit = 1e75;
-
-        public bool IsMip { get { return Cols.Any(c => c.Integer); } }
 
         public void Clear()
         {
@@ -166,7 +163,7 @@ namespace Stubs
             bool scip = p.Variable.Any(v => v.IsInteger) || p.GeneralConstraint.Count > 0;
             Model model;
             Solver solver = Run(p, scip, out model);
-            Solution s = new Solution { Mip = scip };
+            Solution s = new Solution();
             switch (solver.Solve(model))
             {
                 case SolveStatus.OPTIMAL: s.Status = Outcome.Optimal; break;

@@ -28,7 +28,6 @@ namespace Microsoft.SolverFoundation.Common
         public static explicit operator double(Rational r) { return r.value; }
 
         public static Rational operator +(Rational a, Rational b) { return a.value + b.value; }
-        public static Rational operator -(Rational a, Rational b) { return a.value - b.value; }
         public static bool operator <(Rational a, Rational b) { return a.value < b.value; }
         public static bool operator >(Rational a, Rational b) { return a.value > b.value; }
         public static bool operator ==(Rational a, Rational b) { return a.Equals(b); }
