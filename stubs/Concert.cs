@@ -128,6 +128,5 @@ namespace ILOG.Concert
     {
         public readonly LinearExpr Expr = new LinearExpr();
         public bool Maximize;
-        public string Name;
     }
 }

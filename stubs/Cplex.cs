@@ -44,13 +44,13 @@ namespace ILOG.CPLEX
         /// <summary>value &lt;= expr.</summary>
         public IRange AddLe(double value, INumExpr expr) { return AddGe(expr, value); }
 
-        public IObjective AddMinimize(INumExpr expr, string name) { return SetObjective(expr, name, false); }
+        public IObjective AddMinimize(INumExpr expr, string name) { return SetObjective(expr, false); }
 
-        public IObjective AddMaximize(INumExpr expr, string name) { return SetObjective(expr, name, true); }
+        public IObjective AddMaximize(INumExpr expr, string name) { return SetObjective(expr, true); }
 
-        private IObjective SetObjective(INumExpr expr, string name, bool max)
+        private IObjective SetObjective(INumExpr expr, bool max)
         {
-            Objective o = new Objective { Maximize = max, Name = name };
+            Objective o = new Objective { Maximize = max };
             LinearExpr e = LinearExpr.Of(expr);
             o.Expr.Vars.AddRange(e.Vars);
             o.Expr.Coefs.AddRange(e.Coefs);
