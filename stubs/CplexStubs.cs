@@ -93,7 +93,6 @@ namespace ILOG.CPLEX
             public Solution Sol = new Solution();
             public int Stat, Method, Solves;
             public int[] Cstat, Rstat;
-            public double[] Start;
             public bool[] Conflict;
 
             public bool Mip { get { return Type == CPXType.CPXPROB_MILP || Type == CPXType.CPXPROB_MIQP || Type == CPXType.CPXPROB_MIQCP; } }
@@ -492,13 +491,10 @@ namespace ILOG.CPLEX
             return 0;
         }
 
+        /// <summary>An LP start: GLOP takes no primal start, so the values are not used.</summary>
         public static int CPXcopystart(nint env, nint lp, int[] cstat, int[] rstat, double[] cprim, double[] rprim, double[] cdual, double[] rdual)
         {
-            Prob p = P(lp);
-            if (p == null) return Fail(env, ErrNullPointer);
-            if (cstat != null) CPXcopybase(env, lp, cstat, rstat);
-            if (cprim != null) p.Start = (double[])cprim.Clone();
-            return 0;
+            return P(lp) == null ? Fail(env, ErrNullPointer) : 0;
         }
 
         /// <summary>A MIP start: handed to OR-Tools as a hint on the next solve.</summary>
