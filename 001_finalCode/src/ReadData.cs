@@ -46,6 +46,7 @@ namespace finalCode
 				}
 				m= m+1;
 			}
+			sr.Close();
 		}
 		#endregion
 		

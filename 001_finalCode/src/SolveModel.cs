@@ -94,96 +94,104 @@ namespace finalCode
         public SolveModel(string dataFile)
         {
             // Opened in append mode, so each run adds its block to the same results file. The
-            // writer is closed only at the end of the constructor, so an exception thrown before
-            // that point leaves it unflushed.
+            // writer is closed when the constructor ends, also when it ends with an exception.
             sw = new StreamWriter(@"C:\RunResults\\fcResults.txt", true);
 
-            #region Data Setup
-            sw.WriteLine(dataFile);
-            rs = new ReadSubmatrix(dataFile); // will read in test case file and create a neg 1's matrix 
-            redata = new ReadData(dataFile); // read in test case file
-
-            // Must run before any array below is sized, since every array length is taken from the
-            // rectangle list as it stands after this call.
-            rs.RemoveRect(); //Remove 0 rectangles from the list (in original order/indexing)
-
-
-            #region Call BoundingBox Finder
-            fb = new FindBBoxes(dataFile); // create an instance to run findbboxes with
-            // Fills fb.numb, which sizes zeqn and yeqn below. SetfullModel calls FBBoxes again on
-            // the same matrix, so both calls must see the same matrix for the count to stay valid.
-            fb.FBBoxes(rs.myMatrix()); // calls bbox methods; adds the BBoxList to an ArrayList which is one of the *[,] dimensions
-            #endregion
-            #endregion
-
-            #region CPLEX Model Setup
-
-            fullModel = new Cplex(); // create cplex instance
-            fullModel.SetWarning(null); // avoid warning msgs
-
-            // Gives one equality row per nonzero cell, so eeqn must have exactly l slots. A matrix
-            // of all zeros gives l = 0 and no equality rows.
-            l = 0; // number of nonzero squares in modified matrix
-            #region Count nonzero squares in modified matrix
-            for (int i = 0; i < rs.rownum; i++)
+            try
             {
-                for (int j = 0; j < rs.colnum; j++)
+                #region Data Setup
+                sw.WriteLine(dataFile);
+                rs = new ReadSubmatrix(dataFile); // will read in test case file and create a neg 1's matrix 
+                redata = new ReadData(dataFile); // read in test case file
+
+                // Must run before any array below is sized, since every array length is taken from the
+                // rectangle list as it stands after this call.
+                rs.RemoveRect(); //Remove 0 rectangles from the list (in original order/indexing)
+
+
+                #region Call BoundingBox Finder
+                fb = new FindBBoxes(dataFile); // create an instance to run findbboxes with
+                // Fills fb.numb, which sizes zeqn and yeqn below. SetfullModel calls FBBoxes again on
+                // the same matrix, so both calls must see the same matrix for the count to stay valid.
+                fb.FBBoxes(rs.myMatrix()); // calls bbox methods; adds the BBoxList to an ArrayList which is one of the *[,] dimensions
+                #endregion
+                #endregion
+
+                #region CPLEX Model Setup
+
+                fullModel = new Cplex(); // create cplex instance
+                fullModel.SetWarning(null); // avoid warning msgs
+
+                // Gives one equality row per nonzero cell, so eeqn must have exactly l slots. A matrix
+                // of all zeros gives l = 0 and no equality rows.
+                l = 0; // number of nonzero squares in modified matrix
+                #region Count nonzero squares in modified matrix
+                for (int i = 0; i < rs.rownum; i++)
                 {
-                    if (rs.myMatrix()[i, j] != 0) 
-                        l++;
+                    for (int j = 0; j < rs.colnum; j++)
+                    {
+                        if (rs.myMatrix()[i, j] != 0) 
+                            l++;
+                    }
                 }
-            }
-            #endregion
+                #endregion
 
-            // Notice the lengths of the below variables are not all the same; and hence different notations are needed to run the run model
+                // Notice the lengths of the below variables are not all the same; and hence different notations are needed to run the run model
 
-            y = new INumVar[rs.ListOfRectangles().Count];
-            x = new INumVar[rs.ListOfRectangles().Count];
-            w = new INumVar[rs.ListOfRectangles().Count];
-            // Sized for one slot per rectangle plus one per nonzero cell. The constraints arrays
-            // use the same scheme.
-            u = new INumVar[rs.ListOfRectangles().Count + l];
-            //w being ws of every rectangle; w's are like the z's for the y and x conversion.
-            teqn = new IConstraint[rs.ListOfRectangles().Count];
-            zeqn = new IConstraint[fb.numb];
-            eeqn = new IConstraint[l];
-            yeqn = new IConstraint[fb.numb];
-            xeqn = new IConstraint[l + rs.ListOfRectangles().Count];
-            aggeqn = new List<IConstraint>();
-            fmaggeqn = new List<IConstraint>();
-            weqn = new IConstraint[l];
-            eqn = new IConstraint[rs.ListOfRectangles().Count];
-            ueqn = new IConstraint[1];
-            vz = new double[rs.ListOfRectangles().Count];
-            vt = new double[rs.ListOfRectangles().Count];
-            vy = new double[rs.ListOfRectangles().Count];
-            vx = new double[rs.ListOfRectangles().Count];
-            sy = new double[rs.ListOfRectangles().Count];
+                y = new INumVar[rs.ListOfRectangles().Count];
+                x = new INumVar[rs.ListOfRectangles().Count];
+                w = new INumVar[rs.ListOfRectangles().Count];
+                // Sized for one slot per rectangle plus one per nonzero cell. The constraints arrays
+                // use the same scheme.
+                u = new INumVar[rs.ListOfRectangles().Count + l];
+                //w being ws of every rectangle; w's are like the z's for the y and x conversion.
+                teqn = new IConstraint[rs.ListOfRectangles().Count];
+                zeqn = new IConstraint[fb.numb];
+                eeqn = new IConstraint[l];
+                yeqn = new IConstraint[fb.numb];
+                xeqn = new IConstraint[l + rs.ListOfRectangles().Count];
+                aggeqn = new List<IConstraint>();
+                fmaggeqn = new List<IConstraint>();
+                weqn = new IConstraint[l];
+                eqn = new IConstraint[rs.ListOfRectangles().Count];
+                ueqn = new IConstraint[1];
+                vz = new double[rs.ListOfRectangles().Count];
+                vt = new double[rs.ListOfRectangles().Count];
+                vy = new double[rs.ListOfRectangles().Count];
+                vx = new double[rs.ListOfRectangles().Count];
+                sy = new double[rs.ListOfRectangles().Count];
 
-            // Only the bounding-box cover constraints are generated. The big-M aggregation block
-            // is switched off.
-            OrModelBBox = true;
-            OrModelAgg = false;
+                // Only the bounding-box cover constraints are generated. The big-M aggregation block
+                // is switched off.
+                OrModelBBox = true;
+                OrModelAgg = false;
 
-            //variables v denote values of model solution/parameter;; ex vz denotes solution of z variables ..
+                //variables v denote values of model solution/parameter;; ex vz denotes solution of z variables ..
 
-            SetfullModel(); // put together the model
-            // Sets a time limit of 1800 seconds. If it is hit, UB and LB can differ, and the gap
-            // records how far apart they are.
-            fullModel.SetParam(Cplex.DoubleParam.TiLim, 1800);
-            SolvefullModel(); // solve it
+                SetfullModel(); // put together the model
+                // Sets a time limit of 1800 seconds. If it is hit, UB and LB can differ, and the gap
+                // records how far apart they are.
+                fullModel.SetParam(Cplex.DoubleParam.TiLim, 1800);
+                SolvefullModel(); // solve it
 
-            #endregion
+                #endregion
 
             
 
-            #region Log of the UB, LB, and Gap
-            Console.WriteLine("UB: {0} ", UB);
-            Console.WriteLine("LB: {0}", LB);
-            Console.WriteLine("gap: {0}", (gap));
-            sw.WriteLine();
-            sw.Close();
-            #endregion
+                #region Log of the UB, LB, and Gap
+                Console.WriteLine("UB: {0} ", UB);
+                Console.WriteLine("LB: {0}", LB);
+                Console.WriteLine("gap: {0}", (gap));
+                sw.WriteLine("UB: {0} ", UB);
+                sw.WriteLine("LB: {0}", LB);
+                sw.WriteLine("gap: {0}", (gap));
+                sw.WriteLine();
+                #endregion
+            }
+            finally
+            {
+                sw.Close();
+            }
         } // end Solution
 
         #region fullModel Generator Method
