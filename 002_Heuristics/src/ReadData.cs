@@ -40,6 +40,7 @@ namespace Heuristics
                 }
                 j++;
             }
+            sr.Close();
         }
 
 
