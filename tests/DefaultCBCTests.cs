@@ -20,6 +20,7 @@ namespace Tests
             Assert.Contains("Time Elapsed: ", output);
             Assert.Contains("UB: 4", Run.Result(dir, @"C:\RunResults\\defcbc_Results.txt"));
             Assert.StartsWith("sample.txt", Run.Result(dir, @"C:\RunResults\defcbc_st.txt"));
+            Assert.Contains("UB: 4\n", Run.Program("003_DefaultCBC", Run.NewDir(Run.Sample + "\n\n"), "sample.txt"));
         }
 
         [Fact]

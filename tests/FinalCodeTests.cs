@@ -18,6 +18,7 @@ namespace Tests
             Assert.Contains("Time Elapsed: ", output);
             Assert.StartsWith("sample.txt", Run.Result(dir, @"C:\RunResults\\fcResults.txt"));
             Assert.StartsWith("sample.txt: ", Run.Result(dir, @"C:\RunResults\\fcTimes.txt"));
+            Assert.Contains("UB: 4", Run.Program("001_finalCode", Run.NewDir(Run.Sample + "\n\n"), "sample.txt"));
         }
 
         [Fact]
@@ -48,6 +49,8 @@ namespace Tests
             Assert.Contains("Time Elapsed: ", output);
             Assert.Contains("UB: 4", Run.Result(dir, @"C:\RunResults\\fcResults.txt"));
             Assert.StartsWith("sample.txt: ", Run.Result(dir, @"C:\RunResults\\fcTimes.txt"));
+            File.WriteAllText(Path.Combine(dir, @"C:\IMRT\\blank.txt"), Run.Sample + "\n\n");
+            Assert.Contains("UB: 4 \n", Run.Program("006_finalCode", dir, "blank.txt"));
         }
     }
 }

@@ -60,6 +60,8 @@ namespace Tests
             Assert.Null(fb.matrixofBBoxList[0, 0]);
             Assert.Equal(listed, fb.numb);
             Assert.True(fb.numb >= 4);
+            WorkingDirectory.Enter(Run.Sample + "\n\n");
+            Assert.Equal(4, new ReadSubmatrix("sample.txt").myMatrix()[2, 1]);
         }
     }
 }

@@ -32,12 +32,14 @@ namespace finalCode
 			
 			int m =0;
 			
-			// Each line after the counts fills the next row; extra lines or fields past the
-			// declared size throw IndexOutOfRangeException.
+			// Each line after the counts fills the next row, and blank lines are skipped; extra
+			// lines or fields past the declared size throw IndexOutOfRangeException.
 			while (!sr.EndOfStream)
 			{
 				int n =0;
 				string s =sr.ReadLine();
+				if (s.Length == 0)
+					continue;
 				string[] stemp = s.Split('\t');
 				foreach (string item in stemp)
 				{

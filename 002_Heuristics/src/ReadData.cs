@@ -32,6 +32,10 @@ namespace Heuristics
             {
                 int k = 0;
                 line = sr.ReadLine();
+                if (line.Length == 0)
+                {
+                    continue;
+                }
                 temp = line.Split('\t');
                 foreach (string i in temp)
                 {

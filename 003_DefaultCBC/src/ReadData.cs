@@ -16,7 +16,7 @@ namespace DefaultCBC
         //constructor reads in the textfile given and splits them by rows and columns
         public ReadData(string DataFile)
         {
-            // The file is opened from a fixed directory, and the reader is never closed.
+            // The file is opened from a fixed directory.
             sr = new StreamReader(@"C:\IMRT\\" + DataFile);
 
             //first line of file gives number of rows
@@ -31,8 +31,8 @@ namespace DefaultCBC
             string[] textrow;
 
 
-            // k counts data lines; a file with more lines than the row count, or a trailing blank
-            // line, makes the matrix index or the number conversion throw.
+            // k counts data lines, and blank lines are skipped; a file with more lines than the
+            // row count makes the matrix index throw.
             int k = 0;
 
             //outer while loop reads the rest of the lines
@@ -41,6 +41,10 @@ namespace DefaultCBC
 
                 int m = 0;
                 textline = sr.ReadLine();
+                if (textline.Length == 0)
+                {
+                    continue;
+                }
 
                 //using the \t as a delimiter, each column gets broken apart and added to an string array
 
@@ -57,6 +61,7 @@ namespace DefaultCBC
 
 
             }
+            sr.Close();
 
         }
 

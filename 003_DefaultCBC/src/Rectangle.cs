@@ -151,7 +151,6 @@ namespace DefaultCBC
 
         public Rectangle Clone()
         {
-            // The copy's size field is not set, so it stays 0.
             Rectangle clone = new Rectangle();
             clone.binaryMatrix = (int[,])this.binaryMatrix.Clone();
             clone.box = this.box == null ? null : this.box.Clone();
@@ -161,6 +160,7 @@ namespace DefaultCBC
             clone.n = this.n;
             clone.read = this.read.Clone();
             clone.sbmofrect = (double[,])this.sbmofrect.Clone();
+            clone.size = this.size;
             clone.xf = this.xf;
             clone.xi = this.xi;
             clone.yf = this.yf;

@@ -56,108 +56,114 @@ namespace DefaultCBC
 			// Opened in append mode, so each run adds one block for its data file to the same
 			// results file.
 			this.sw = new System.IO.StreamWriter("C:\\RunResults\\\\defcbc_Results.txt", true);
-			this.sw.WriteLine(dataFile);
-			this.rs = new ReadSubmatrix(dataFile);
-			this.redata = new ReadData(dataFile);
-			// RemoveRect runs before FBBoxes reads myMatrix, so the boxes are found from the
-			// matrix as it stands after this call.
-			this.rs.RemoveRect();
-			this.fb = new FindBBoxes(dataFile);
-			this.hr = new Heuristic(dataFile);
-			this.fb.FBBoxes(this.rs.myMatrix());
-			this.master = new ILOG.CPLEX.Cplex();
-			this.subproblem = new ILOG.CPLEX.Cplex();
-			this.dual = new ILOG.CPLEX.Cplex();
-			this.master.SetWarning(null);
-			this.subproblem.SetOut(null);
-			this.subproblem.SetWarning(null);
-			this.dual.SetOut(null);
-			this.dual.SetWarning(null);
-			this.TimerS = System.DateTime.Now;
-			this.TimerC = System.DateTime.Now;
-			this.TicksS = this.TimerS.Ticks;
-			this.TicksC = this.TimerC.Ticks;
-			// l counts the nonzero cells. It sets the split point shared by xeqn, u, prefs and co:
-			// indices below l are per-cell entries, and indices from l on are per-rectangle
-			// entries offset by l.
-			this.l = 0;
-			for (int i = 0; i < this.rs.rownum; i++)
+			try
 			{
-				for (int j = 0; j < this.rs.colnum; j++)
+				this.sw.WriteLine(dataFile);
+				this.rs = new ReadSubmatrix(dataFile);
+				this.redata = new ReadData(dataFile);
+				// RemoveRect runs before FBBoxes reads myMatrix, so the boxes are found from the
+				// matrix as it stands after this call.
+				this.rs.RemoveRect();
+				this.fb = new FindBBoxes(dataFile);
+				this.hr = new Heuristic(dataFile);
+				this.fb.FBBoxes(this.rs.myMatrix());
+				this.master = new ILOG.CPLEX.Cplex();
+				this.subproblem = new ILOG.CPLEX.Cplex();
+				this.dual = new ILOG.CPLEX.Cplex();
+				this.master.SetWarning(null);
+				this.subproblem.SetOut(null);
+				this.subproblem.SetWarning(null);
+				this.dual.SetOut(null);
+				this.dual.SetWarning(null);
+				this.TimerS = System.DateTime.Now;
+				this.TimerC = System.DateTime.Now;
+				this.TicksS = this.TimerS.Ticks;
+				this.TicksC = this.TimerC.Ticks;
+				// l counts the nonzero cells. It sets the split point shared by xeqn, u, prefs and co:
+				// indices below l are per-cell entries, and indices from l on are per-rectangle
+				// entries offset by l.
+				this.l = 0;
+				for (int i = 0; i < this.rs.rownum; i++)
 				{
-					if (this.rs.myMatrix()[i, j] != 0.0)
+					for (int j = 0; j < this.rs.colnum; j++)
 					{
-						this.l++;
+						if (this.rs.myMatrix()[i, j] != 0.0)
+						{
+							this.l++;
+						}
 					}
 				}
+				// The cell equations get preference 100000 and the rectangle bounds get 1, so
+				// RefineConflict keeps cell equations in the conflict over rectangle bounds. The
+				// conflict then names the rectangles.
+				this.prefs = new double[this.l + this.rs.ListOfRectangles().Count];
+				for (int k = 0; k < this.l; k++)
+				{
+					this.prefs[k] = 100000.0;
+				}
+				for (int k = this.l; k < this.l + this.rs.ListOfRectangles().Count; k++)
+				{
+					this.prefs[k] = 1.0;
+				}
+				this.y = new ILOG.Concert.INumVar[this.rs.ListOfRectangles().Count];
+				this.x = new ILOG.Concert.INumVar[this.rs.ListOfRectangles().Count];
+				this.u = new ILOG.Concert.INumVar[this.rs.ListOfRectangles().Count + this.l];
+				// Sized by the total box count from FBBoxes. Setmaster fills only yeqnum entries, one
+				// for each box that some rectangle covers.
+				this.yeqn = new ILOG.Concert.IConstraint[this.fb.numb];
+				this.xeqn = new ILOG.Concert.IConstraint[this.l + this.rs.ListOfRectangles().Count];
+				this.aggeqn = new System.Collections.Generic.List<ILOG.Concert.IConstraint>();
+				this.eqn = new ILOG.Concert.IConstraint[this.rs.ListOfRectangles().Count];
+				this.ueqn = new ILOG.Concert.IConstraint[1];
+				this.vy = new double[this.rs.ListOfRectangles().Count];
+				this.vx = new double[this.rs.ListOfRectangles().Count];
+				this.vu = new double[this.rs.ListOfRectangles().Count + this.l];
+				this.co = new double[this.l + this.rs.ListOfRectangles().Count];
+				for (int j = 0; j < this.rs.ListOfRectangles().Count; j++)
+				{
+					this.y[j] = this.master.NumVar(0.0, 1.0, ILOG.Concert.NumVarType.Bool);
+					this.y[j].Name = "y(" + j + ")";
+				}
+				for (int j = 0; j < this.rs.ListOfRectangles().Count; j++)
+				{
+					this.x[j] = this.subproblem.NumVar(0.0, double.MaxValue, ILOG.Concert.NumVarType.Float);
+					this.x[j].Name = "x(" + j + ")";
+				}
+				for (int j = 0; j < this.l; j++)
+				{
+					// Cell duals belong to equality rows and are therefore free in sign. The
+					// per-rectangle duals added below are nonnegative.
+					this.u[j] = this.dual.NumVar(double.MinValue, double.MaxValue, ILOG.Concert.NumVarType.Float);
+					this.u[j].Name = "u(" + j + ")";
+				}
+				for (int j = this.l; j < this.rs.ListOfRectangles().Count + this.l; j++)
+				{
+					this.u[j] = ((ILOG.CPLEX.CplexModeler) this.dual).NumVar(0.0, double.MaxValue, ILOG.Concert.NumVarType.Float);
+					this.u[j].Name = "u(" + j + ")";
+				}
+				// The order matters: Setdual indexes u, and Setsubproblem fills xeqn[0..l) before
+				// RefConflict fills the rest.
+				this.Setmaster();
+				this.Setsubproblem();
+				this.Setdual();
+				this.DualModelUsed = true;
+				this.masteragg = true;
+				this.masterbbox = true;
+				this.c = 0;
+				this.d = 0;
+				// The whole solve runs inside the constructor. The results are written after
+				// cbcAlgorithm returns; the stream is closed also when the constructor throws.
+				this.cbcAlgorithm();
+				this.sw.WriteLine("UB: {0}", this.UB);
+				this.sw.WriteLine("LB: {0}", this.LB);
+				this.sw.WriteLine("feasible solution counter: {0}", this.c);
+				this.sw.WriteLine("overall counter: {0}", this.d);
+				this.sw.WriteLine();
 			}
-			// The cell equations get preference 100000 and the rectangle bounds get 1, so
-			// RefineConflict keeps cell equations in the conflict over rectangle bounds. The
-			// conflict then names the rectangles.
-			this.prefs = new double[this.l + this.rs.ListOfRectangles().Count];
-			for (int k = 0; k < this.l; k++)
+			finally
 			{
-				this.prefs[k] = 100000.0;
+				this.sw.Close();
 			}
-			for (int k = this.l; k < this.l + this.rs.ListOfRectangles().Count; k++)
-			{
-				this.prefs[k] = 1.0;
-			}
-			this.y = new ILOG.Concert.INumVar[this.rs.ListOfRectangles().Count];
-			this.x = new ILOG.Concert.INumVar[this.rs.ListOfRectangles().Count];
-			this.u = new ILOG.Concert.INumVar[this.rs.ListOfRectangles().Count + this.l];
-			// Sized by the total box count from FBBoxes. Setmaster fills only yeqnum entries, one
-			// for each box that some rectangle covers.
-			this.yeqn = new ILOG.Concert.IConstraint[this.fb.numb];
-			this.xeqn = new ILOG.Concert.IConstraint[this.l + this.rs.ListOfRectangles().Count];
-			this.aggeqn = new System.Collections.Generic.List<ILOG.Concert.IConstraint>();
-			this.eqn = new ILOG.Concert.IConstraint[this.rs.ListOfRectangles().Count];
-			this.ueqn = new ILOG.Concert.IConstraint[1];
-			this.vy = new double[this.rs.ListOfRectangles().Count];
-			this.vx = new double[this.rs.ListOfRectangles().Count];
-			this.vu = new double[this.rs.ListOfRectangles().Count + this.l];
-			this.co = new double[this.l + this.rs.ListOfRectangles().Count];
-			for (int j = 0; j < this.rs.ListOfRectangles().Count; j++)
-			{
-				this.y[j] = this.master.NumVar(0.0, 1.0, ILOG.Concert.NumVarType.Bool);
-				this.y[j].Name = "y(" + j + ")";
-			}
-			for (int j = 0; j < this.rs.ListOfRectangles().Count; j++)
-			{
-				this.x[j] = this.subproblem.NumVar(0.0, double.MaxValue, ILOG.Concert.NumVarType.Float);
-				this.x[j].Name = "x(" + j + ")";
-			}
-			for (int j = 0; j < this.l; j++)
-			{
-				// Cell duals belong to equality rows and are therefore free in sign. The
-				// per-rectangle duals added below are nonnegative.
-				this.u[j] = this.dual.NumVar(double.MinValue, double.MaxValue, ILOG.Concert.NumVarType.Float);
-				this.u[j].Name = "u(" + j + ")";
-			}
-			for (int j = this.l; j < this.rs.ListOfRectangles().Count + this.l; j++)
-			{
-				this.u[j] = ((ILOG.CPLEX.CplexModeler) this.dual).NumVar(0.0, double.MaxValue, ILOG.Concert.NumVarType.Float);
-				this.u[j].Name = "u(" + j + ")";
-			}
-			// The order matters: Setdual indexes u, and Setsubproblem fills xeqn[0..l) before
-			// RefConflict fills the rest.
-			this.Setmaster();
-			this.Setsubproblem();
-			this.Setdual();
-			this.DualModelUsed = true;
-			this.masteragg = true;
-			this.masterbbox = true;
-			this.c = 0;
-			this.d = 0;
-			// The whole solve runs inside the constructor. The results are written and the stream
-			// closed only after cbcAlgorithm returns.
-			this.cbcAlgorithm();
-			this.sw.WriteLine("UB: {0}", this.UB);
-			this.sw.WriteLine("LB: {0}", this.LB);
-			this.sw.WriteLine("feasible solution counter: {0}", this.c);
-			this.sw.WriteLine("overall counter: {0}", this.d);
-			this.sw.WriteLine();
-			this.sw.Close();
 		}
 		/// <summary>
 		/// Builds two families of valid inequalities over y. For each cell, each of its bounding
@@ -430,7 +436,10 @@ namespace DefaultCBC
 				this.co[i] = 0.0;
 			}
 			this.Solvedual(this.vy, this.co);
-			this.AddDualCuts();
+			if (this.dual.GetStatus() == ILOG.CPLEX.Cplex.Status.Optimal)
+			{
+				this.AddDualCuts();
+			}
 			while (true)
 			{
 				for (int i = 0; i < this.l; i++)

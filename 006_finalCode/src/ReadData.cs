@@ -29,12 +29,17 @@ namespace finalCode
             string s;
             string[] s1;
             int count = 0;           
-            // Each remaining line fills the next matrix row, so there must be no more than row
-            // data lines and col fields per line, or the index goes out of range.
+            // Each remaining line fills the next matrix row, and blank lines are skipped, so there
+            // must be no more than row data lines and col fields per line, or the index goes out
+            // of range.
             while (!sr.EndOfStream)
             {
                 int count2=0;
                 s = sr.ReadLine();
+                if (s.Length == 0)
+                {
+                    continue;
+                }
                 s1 = s.Split('\t');
                
                 foreach (string n in s1)
