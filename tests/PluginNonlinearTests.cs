@@ -94,7 +94,6 @@ namespace Tests
             s.AddRow("cone", SecondOrderConeType.Standard, out cone);
             s.SetBounds(cone, 0, Inf);
             s.AddRow("p", cone, SecondOrderConeRowType.None, out p);
-            s.SetCoefficient(p, t, 1);
             s.SetBounds(p, 0, Inf);
             s.AddRow("m1", cone, SecondOrderConeRowType.None, out m1);
             s.SetCoefficient(m1, x, 1);
@@ -102,6 +101,7 @@ namespace Tests
             s.AddRow("m2", cone, SecondOrderConeRowType.None, out m2);
             s.SetCoefficient(m2, y, 1);
             s.SetBounds(m2, 4, Inf);
+            s.SetCoefficient(p, t, 1);
             Assert.True(s.SetPrimaryConic(cone, p));
             s.AddGoal(t, 0, true);
             ILinearSolution sol = s.Solve(new CplexParams());

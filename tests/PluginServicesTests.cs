@@ -90,6 +90,11 @@ namespace Tests
             Assert.Equal(1e-6, defaults.Simplex.Tolerances.Optimality);
             Assert.Equal(1e-4, defaults.MIP.Tolerances.MIPGap);
             Assert.Equal(AlgorithmKind.Automatic, defaults.MIP.Strategy.StartAlgorithm);
+            var before = (defaults.MIP.Display, defaults.MIP.Limits.Nodes);
+            CplexParams copy = new CplexParams(defaults);
+            copy.MIP.Display = before.Display + 1;
+            copy.MIP.Limits.Nodes = before.Nodes - 1;
+            Assert.Equal(before, (defaults.MIP.Display, defaults.MIP.Limits.Nodes));
 
             int r1, r2;
             CplexSolver s = TwoRowLP(out r1, out r2);
@@ -102,12 +107,18 @@ namespace Tests
             Assert.Equal(LinearResult.Interrupted, hard.Solve(new CplexParams { TimeLimit = 1 }).Result);
         }
 
+        private class GenericParams : ISolverParameters
+        {
+            public Func<bool> QueryAbort { get; set; }
+        }
+
         [Fact]
         public void AbortAndQueryAbortInterruptTheSolve()
         {
             int r1, r2;
             CplexSolver s = TwoRowLP(out r1, out r2);
             Assert.Equal(LinearResult.Interrupted, s.Solve(new CplexParams(() => true)).Result);
+            Assert.Equal(LinearResult.Interrupted, TwoRowLP(out r1, out r2).Solve(new GenericParams { QueryAbort = () => true }).Result);
 
             CplexParams abort = new CplexParams();
             abort.OutputFunction = line => abort.Abort = true;
@@ -191,6 +202,11 @@ namespace Tests
             Assert.Equal(1, sol.Status);
             Assert.Equal(1.6, sol.GetValue(s.GetIndexFromKey("x")).ToDouble(), 6);
             Assert.Equal(LinearValueState.AtUpper, sol.GetValueState(r1));
+
+            CplexSolver noGoal = new CplexSolver();
+            Row(noGoal, "r", 1, Inf, (Var(noGoal, "a", 0, 2), 1));
+            noGoal.Solve(new CplexParams());
+            Assert.True(double.IsNaN(noGoal.Statistics.Primal));
         }
     }
 }

@@ -78,11 +78,11 @@ namespace Tests
             int q = Row(s, "q", 1, 1, (y, 4));
             s.SetIntegrality(x, true);
 
+            Assert.Equal(new[] { (r, -3.0), (q, 4.0) }, s.GetVariableEntries(y).Select(e => (e.Index, e.Value.ToDouble())).OrderBy(e => e.Item1));
             Assert.Equal(2, s.GetCoefficient(r, x).ToDouble());
             Assert.Equal(-3, s.GetCoefficient(r, y).ToDouble());
             Assert.Equal(0, s.GetCoefficient(q, x).ToDouble());
             Assert.Equal(new[] { ("x", 2.0), ("y", -3.0) }, s.GetRowEntries(r).Select(e => ((string)e.Key, e.Value.ToDouble())).OrderBy(e => e.Item1));
-            Assert.Equal(new[] { (r, -3.0), (q, 4.0) }, s.GetVariableEntries(y).Select(e => (e.Index, e.Value.ToDouble())).OrderBy(e => e.Item1));
             Rational lo, hi;
             s.GetBounds(x, out lo, out hi);
             Assert.Equal((1.0, 5.0), (lo.ToDouble(), hi.ToDouble()));

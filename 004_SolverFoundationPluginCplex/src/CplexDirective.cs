@@ -363,9 +363,8 @@ namespace SolverFoundation.Plugin.Cplex {
 
 		/// <summary>
 		/// When the source is null, this builds a fresh default directive. Otherwise it is a copy
-		/// in which nested groups are copied through their own copy constructors. The OneParam
-		/// fields are assigned by reference, so the copy and the source share those objects and a
-		/// later set on either affects both.
+		/// in which nested groups are copied through their own copy constructors and each OneParam
+		/// is copied, so a later set on either leaves the other unchanged.
 		/// </summary>
 		internal CplexDirective(CplexDirective cp) {
 			if (cp == null) {
@@ -376,21 +375,21 @@ namespace SolverFoundation.Plugin.Cplex {
 			this.outputFunction = cp.outputFunction;
 			this._sensitivity = cp._sensitivity;
 			this._infeasibiltiy = cp._infeasibiltiy;
-			this._Advance = cp._Advance;
+			this._Advance = new OneParam(cp._Advance);
 			this.Barrier = new CplexBarrier(cp.Barrier);
-			this._ClockType = cp._ClockType;
+			this._ClockType = new OneParam(cp._ClockType);
 			this.Conflict = new CplexConflict(cp.Conflict);
 			this.Emphasis = new CplexEmphasis(cp.Emphasis);
 			this.MIP = new CplexMIP(cp.MIP);
 			this.Network = new CplexNetwork(cp.Network);
-			this._Parallel = cp._Parallel;
+			this._Parallel = new OneParam(cp._Parallel);
 			this.Preprocessing = new CplexPresolve(cp.Preprocessing);
 			this.Read = new CplexRead(cp.Read);
 			this.Sifting = new CplexSifting(cp.Sifting);
 			this.Simplex = new CplexSimplex(cp.Simplex);
-			this._Threads = cp._Threads;
-			this._WorkDir = cp._WorkDir;
-			this._WorkMem = cp._WorkMem;
+			this._Threads = new OneParam(cp._Threads);
+			this._WorkDir = new OneParam(cp._WorkDir);
+			this._WorkMem = new OneParam(cp._WorkMem);
 		}
 
 

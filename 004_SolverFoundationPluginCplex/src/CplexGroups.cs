@@ -33,8 +33,8 @@ namespace SolverFoundation.Plugin.Cplex {
 		}
 
 		internal CplexSimplexTolerance(CplexSimplexTolerance cp) {
-			_Optimality = cp._Optimality;
-			_Feasibility = cp._Feasibility;
+			_Optimality = new OneParam(cp._Optimality);
+			_Feasibility = new OneParam(cp._Feasibility);
 		}
 
 		internal void init(nint env) {
@@ -62,7 +62,7 @@ namespace SolverFoundation.Plugin.Cplex {
 		}
 
 		internal CplexSimplexLimit(CplexSimplexLimit cp) {
-			_Iterations = cp._Iterations;
+			_Iterations = new OneParam(cp._Iterations);
 		}
 
 		internal void init(nint env) {
@@ -89,7 +89,7 @@ namespace SolverFoundation.Plugin.Cplex {
 		}
 
 		internal CplexBarrier(CplexBarrier cp) {
-			_ConvergeTol = cp._ConvergeTol;
+			_ConvergeTol = new OneParam(cp._ConvergeTol);
 			Limits = new CplexBarrierLimit(cp.Limits);
 		}
 
@@ -115,7 +115,7 @@ namespace SolverFoundation.Plugin.Cplex {
 		}
 
 		internal CplexBarrierLimit(CplexBarrierLimit cp) {
-			_Iteration = cp._Iteration;
+			_Iteration = new OneParam(cp._Iteration);
 		}
 
 		internal void init(nint env) {

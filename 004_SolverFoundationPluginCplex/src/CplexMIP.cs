@@ -60,9 +60,8 @@ namespace SolverFoundation.Plugin.Cplex
 		internal CplexMIP() {}
 		
 		/// <summary>
-		/// Sub-objects are rebuilt through their own copy constructors, so they keep sharing their
-		/// inner parameters with cp, while the three direct parameters here share references
-		/// outright.
+		/// Sub-objects are rebuilt through their own copy constructors and the three direct
+		/// parameters are copied, so nothing is shared with cp.
 		/// </summary>
 		internal CplexMIP (CplexMIP cp) {
 			if (cp == null) {
@@ -75,9 +74,9 @@ namespace SolverFoundation.Plugin.Cplex
 			Pool = new CplexMIPSolution (cp.Pool);
 			Strategy = new CplexMIPStrategy (cp.Strategy);
 			Tolerances = new CplexMIPTolerance (cp.Tolerances);
-			_Display = cp._Display;
-			_Interval = cp._Interval;
-			_OrderType = cp._OrderType;
+			_Display = new OneParam(cp._Display);
+			_Interval = new OneParam(cp._Interval);
+			_OrderType = new OneParam(cp._OrderType);
 			}
 		/// <summary>
 		/// Same temporary-environment default loading as the other settings classes.

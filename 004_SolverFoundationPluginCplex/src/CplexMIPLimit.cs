@@ -32,31 +32,30 @@ namespace SolverFoundation.Plugin.Cplex
 		internal CplexMIPLimit () {}
 			
 		/// <summary>
-		/// Null loads engine defaults; otherwise the OneParam references are shared with cp, not
-		/// duplicated.
+		/// Null loads engine defaults; otherwise each OneParam of cp is copied.
 		/// </summary>
 		internal CplexMIPLimit (CplexMIPLimit cp) {
 			if (cp == null) {
 				setDefaults();
 				return;
 				}
-			_AggForCut = cp._AggForCut;
-			_AuxRootThreads = cp._AuxRootThreads;
-			_CutPasses = cp._CutPasses;
-			_CutsFactor = cp._CutsFactor;
-			_EachCutLimit = cp._EachCutLimit;
-			_GomoryCand = cp._GomoryCand;
-			_GomoryPass = cp._GomoryPass;
-			_Nodes = cp._Nodes;
-			_PolishTime = cp._PolishTime;
-			_Populate = cp._Populate;
-			_ProbeTime = cp._ProbeTime;
-			_RepairTries = cp._RepairTries;
-			_Solutions = cp._Solutions;
-			_StrongCand = cp._StrongCand;
-			_StrongIt = cp._StrongIt;
-			_SubMIPNodeLim = cp._SubMIPNodeLim;
-			_TreeMemory = cp._TreeMemory;
+			_AggForCut = new OneParam(cp._AggForCut);
+			_AuxRootThreads = new OneParam(cp._AuxRootThreads);
+			_CutPasses = new OneParam(cp._CutPasses);
+			_CutsFactor = new OneParam(cp._CutsFactor);
+			_EachCutLimit = new OneParam(cp._EachCutLimit);
+			_GomoryCand = new OneParam(cp._GomoryCand);
+			_GomoryPass = new OneParam(cp._GomoryPass);
+			_Nodes = new OneParam(cp._Nodes);
+			_PolishTime = new OneParam(cp._PolishTime);
+			_Populate = new OneParam(cp._Populate);
+			_ProbeTime = new OneParam(cp._ProbeTime);
+			_RepairTries = new OneParam(cp._RepairTries);
+			_Solutions = new OneParam(cp._Solutions);
+			_StrongCand = new OneParam(cp._StrongCand);
+			_StrongIt = new OneParam(cp._StrongIt);
+			_SubMIPNodeLim = new OneParam(cp._SubMIPNodeLim);
+			_TreeMemory = new OneParam(cp._TreeMemory);
 			}
 		/// <summary>
 		/// Opens a temporary environment only to read defaults; a failed open throws before init

@@ -76,27 +76,26 @@ namespace SolverFoundation.Plugin.Cplex
 				setDefaults();
 				return;
 				}
-			// Only the OneParam references are copied, not their contents, so the new object and
-			// cp share parameter state and a set on one is seen by the other.
-			_Backtrack    = cp._Backtrack   ;
-			_BBInterval   = cp._BBInterval  ;
-			_Branch       = cp._Branch      ;
-			_Dive         = cp._Dive        ;
-			_File         = cp._File        ;
-			_FPHeur       = cp._FPHeur      ;
-			_HeuristicFreq = cp._HeuristicFreq;
-			_KappaStats   = cp._KappaStats  ;
-			_LBHeur       = cp._LBHeur      ;
-			_MIQCPStrat   = cp._MIQCPStrat  ;
-			_NodeSelect   = cp._NodeSelect  ;
-			_Order        = cp._Order       ;
-			_PresolveNode = cp._PresolveNode;
-			_Probe        = cp._Probe       ;
-			_RINSHeur     = cp._RINSHeur    ;
-			_Search       = cp._Search      ;
-			_StartAlgorithm = cp._StartAlgorithm;
-			_SubAlgorithm = cp._SubAlgorithm ;
-			_VariableSelect = cp._VariableSelect;
+			// Each OneParam is copied, so a set on the new object or on cp leaves the other as it was.
+			_Backtrack    = new OneParam(cp._Backtrack)   ;
+			_BBInterval   = new OneParam(cp._BBInterval)  ;
+			_Branch       = new OneParam(cp._Branch)      ;
+			_Dive         = new OneParam(cp._Dive)        ;
+			_File         = new OneParam(cp._File)        ;
+			_FPHeur       = new OneParam(cp._FPHeur)      ;
+			_HeuristicFreq = new OneParam(cp._HeuristicFreq);
+			_KappaStats   = new OneParam(cp._KappaStats)  ;
+			_LBHeur       = new OneParam(cp._LBHeur)      ;
+			_MIQCPStrat   = new OneParam(cp._MIQCPStrat)  ;
+			_NodeSelect   = new OneParam(cp._NodeSelect)  ;
+			_Order        = new OneParam(cp._Order)       ;
+			_PresolveNode = new OneParam(cp._PresolveNode);
+			_Probe        = new OneParam(cp._Probe)       ;
+			_RINSHeur     = new OneParam(cp._RINSHeur)    ;
+			_Search       = new OneParam(cp._Search)      ;
+			_StartAlgorithm = new OneParam(cp._StartAlgorithm);
+			_SubAlgorithm = new OneParam(cp._SubAlgorithm) ;
+			_VariableSelect = new OneParam(cp._VariableSelect);
 			}
 
 		/// <summary>

@@ -13,20 +13,20 @@ namespace SolverFoundation.Plugin.Cplex {
             // Copies every parameter field of cp; a parameter added to this class must also be
             // added here, in init, in apply and in ToString, or it will silently keep its field
             // initialiser in copies.
-            _Aggregator = cp._Aggregator;
-            _BoundStrength = cp._BoundStrength;
-            _CoeffReduce = cp._CoeffReduce;
-            _Dependency = cp._Dependency;
-            _Dual = cp._Dual;
-            _Fill = cp._Fill;
-            _Linear = cp._Linear;
-            _NumPass = cp._NumPass;
-            _Presolve = cp._Presolve;
-            _QPMakePSD = cp._QPMakePSD;
-            _Reduce = cp._Reduce;
-            _Relax = cp._Relax;
-            _RepeatPresolve = cp._RepeatPresolve;
-            _Symmetry = cp._Symmetry;
+            _Aggregator = new OneParam(cp._Aggregator);
+            _BoundStrength = new OneParam(cp._BoundStrength);
+            _CoeffReduce = new OneParam(cp._CoeffReduce);
+            _Dependency = new OneParam(cp._Dependency);
+            _Dual = new OneParam(cp._Dual);
+            _Fill = new OneParam(cp._Fill);
+            _Linear = new OneParam(cp._Linear);
+            _NumPass = new OneParam(cp._NumPass);
+            _Presolve = new OneParam(cp._Presolve);
+            _QPMakePSD = new OneParam(cp._QPMakePSD);
+            _Reduce = new OneParam(cp._Reduce);
+            _Relax = new OneParam(cp._Relax);
+            _RepeatPresolve = new OneParam(cp._RepeatPresolve);
+            _Symmetry = new OneParam(cp._Symmetry);
         }
 
         /// <summary>
@@ -211,11 +211,11 @@ namespace SolverFoundation.Plugin.Cplex {
         internal CplexPolishing(CplexPolishing cp) {
             if (cp == null) { setDefaults(); return; }
 
-            _AbsMIPGap = cp._AbsMIPGap;
-            _MIPGap = cp._MIPGap;
-            _Nodes = cp._Nodes;
-            _Solutions = cp._Solutions;
-            _Time = cp._Time;
+            _AbsMIPGap = new OneParam(cp._AbsMIPGap);
+            _MIPGap = new OneParam(cp._MIPGap);
+            _Nodes = new OneParam(cp._Nodes);
+            _Solutions = new OneParam(cp._Solutions);
+            _Time = new OneParam(cp._Time);
         }
 
         /// <summary>
@@ -300,11 +300,11 @@ namespace SolverFoundation.Plugin.Cplex {
         internal CplexMIPSolution(CplexMIPSolution cp) {
             if (cp == null) { setDefaults(); return; }
 
-            _AbsGap = cp._AbsGap;
-            _Capacity = cp._Capacity;
-            _Intensity = cp._Intensity;
-            _RelGap = cp._RelGap;
-            _Replace = cp._Replace;
+            _AbsGap = new OneParam(cp._AbsGap);
+            _Capacity = new OneParam(cp._Capacity);
+            _Intensity = new OneParam(cp._Intensity);
+            _RelGap = new OneParam(cp._RelGap);
+            _Replace = new OneParam(cp._Replace);
         }
 
         /// <summary>
@@ -396,17 +396,17 @@ namespace SolverFoundation.Plugin.Cplex {
         internal CplexMIPCut(CplexMIPCut cp) {
             if (cp == null) { setDefaults(); return; }
 
-            _Cliques = cp._Cliques;
-            _Covers = cp._Covers;
-            _Disjunctive = cp._Disjunctive;
-            _FlowCovers = cp._FlowCovers;
-            _Gomory = cp._Gomory;
-            _GUBCovers = cp._GUBCovers;
-            _Implied = cp._Implied;
-            _MCFCut = cp._MCFCut;
-            _MIRCut = cp._MIRCut;
-            _PathCut = cp._PathCut;
-            _ZeroHalfCut = cp._ZeroHalfCut;
+            _Cliques = new OneParam(cp._Cliques);
+            _Covers = new OneParam(cp._Covers);
+            _Disjunctive = new OneParam(cp._Disjunctive);
+            _FlowCovers = new OneParam(cp._FlowCovers);
+            _Gomory = new OneParam(cp._Gomory);
+            _GUBCovers = new OneParam(cp._GUBCovers);
+            _Implied = new OneParam(cp._Implied);
+            _MCFCut = new OneParam(cp._MCFCut);
+            _MIRCut = new OneParam(cp._MIRCut);
+            _PathCut = new OneParam(cp._PathCut);
+            _ZeroHalfCut = new OneParam(cp._ZeroHalfCut);
         }
 
         /// <summary>
@@ -521,13 +521,13 @@ namespace SolverFoundation.Plugin.Cplex {
         internal CplexMIPTolerance(CplexMIPTolerance cp) {
             if (cp == null) { setDefaults(); return; }
 
-            _AbsMIPGap = cp._AbsMIPGap;
-            _Integrality = cp._Integrality;
-            _LowerCutoff = cp._LowerCutoff;
-            _MIPGap = cp._MIPGap;
-            _ObjDifference = cp._ObjDifference;
-            _RelObjDifference = cp._RelObjDifference;
-            _UpperCutoff = cp._UpperCutoff;
+            _AbsMIPGap = new OneParam(cp._AbsMIPGap);
+            _Integrality = new OneParam(cp._Integrality);
+            _LowerCutoff = new OneParam(cp._LowerCutoff);
+            _MIPGap = new OneParam(cp._MIPGap);
+            _ObjDifference = new OneParam(cp._ObjDifference);
+            _RelObjDifference = new OneParam(cp._RelObjDifference);
+            _UpperCutoff = new OneParam(cp._UpperCutoff);
         }
 
         /// <summary>

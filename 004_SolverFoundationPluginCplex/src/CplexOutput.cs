@@ -36,15 +36,15 @@ namespace SolverFoundation.Plugin.Cplex
 			
 		internal CplexOutput() {}
 		/// <summary>
-		/// Null loads defaults; otherwise the two parameters are shared with cp.
+		/// Null loads defaults; otherwise the two parameters are copied from cp.
 		/// </summary>
 		internal CplexOutput (CplexOutput cp) {
 			if (cp == null) {
 				setDefaults();
 				return;
 				}
-			_MPSLong = cp._MPSLong;
-			_WriteLevel = cp._WriteLevel;
+			_MPSLong = new OneParam(cp._MPSLong);
+			_WriteLevel = new OneParam(cp._WriteLevel);
 			}
 		/// <summary>
 		/// Same default loading through a temporary environment.

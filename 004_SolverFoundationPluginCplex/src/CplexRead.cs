@@ -20,19 +20,19 @@ namespace SolverFoundation.Plugin.Cplex
 
 		internal CplexRead() {}
 		/// <summary>
-		/// Null loads defaults; otherwise references are shared with cp.
+		/// Null loads defaults; otherwise the parameters are copied from cp.
 		/// </summary>
 		internal CplexRead (CplexRead cp) {
 			if (cp == null) {
 				setDefaults();
 				return;
 				}
-			_Constraints = cp._Constraints;
-			_DataCheck    = cp._DataCheck   ;
-			_Nonzeros = cp._Nonzeros;
-			_QPNonzeros   = cp._QPNonzeros  ;
-			_Scale        = cp._Scale       ;
-			_Variables    = cp._Variables   ;
+			_Constraints = new OneParam(cp._Constraints);
+			_DataCheck    = new OneParam(cp._DataCheck)   ;
+			_Nonzeros = new OneParam(cp._Nonzeros);
+			_QPNonzeros   = new OneParam(cp._QPNonzeros)  ;
+			_Scale        = new OneParam(cp._Scale)       ;
+			_Variables    = new OneParam(cp._Variables)   ;
 			}
 		/// <summary>
 		/// Temporary environment used only to read default values, closed after init.

@@ -299,8 +299,8 @@ namespace SolverFoundation.Plugin.Cplex
                     double[] zero = new double[] { 0 };
                     byte[] lower = new byte[] { (byte)'L' };
                     // Slot 0 holds the primary term with coefficient -1; for a standard cone it is
-                    // -t*t, for a rotated cone -t1*t2, so the constraint reads sum(x_i^2) -
-                    // primary <= 0 in equality form against the cone row.
+                    // -t*t, for a rotated cone -t1*t2, so the constraint reads cone row + sum(x_i^2)
+                    // - primary <= 0.
                     val[0] = -1.0;
                     qvr[0] = primRow1;
                     // The primary variable is given a lower bound of zero so the cone constraint
@@ -337,7 +337,7 @@ namespace SolverFoundation.Plugin.Cplex
                     qid[0] = CplexStubs.CPXgetnumqconstrs(cplex._env, cplex._lp);
                     // ind counts the primary term plus each non-primary member; a member repeated
                     // as a primary is skipped by the loop, so ind can be less than vars.Count.
-                    cplex.call(CplexStubs.CPXaddqconstr(cplex._env, cplex._lp, 1, ind, 0.0, (int)'E', item.vid, coef, qvr, qvc, val, null));
+                    cplex.call(CplexStubs.CPXaddqconstr(cplex._env, cplex._lp, 1, ind, 0.0, (int)'L', item.vid, coef, qvr, qvc, val, null));
                 }
             }
             public void uninstall() { qid[0] = -1; }
@@ -1233,8 +1233,8 @@ namespace SolverFoundation.Plugin.Cplex
                 vidRow = item.vid[0];
                 return true;
             }
-            // A key reused for a non-cone item yields -1 unless that item is an SOS row.
-            if (item.type == Type.SOS)
+            // A key reused for a non-cone item yields -1; for a cone it yields the cone's row.
+            if (item.type == Type.Cone)
                 vidRow = item.vid[0];
             else
                 vidRow = -1;
@@ -1568,6 +1568,7 @@ namespace SolverFoundation.Plugin.Cplex
 
         public int GetVariableEntryCount(int vid)
         {
+            flushRowCache();
             int c = 0, nz = 0;
             CplexStubs.CPXgetcols(_env, _lp, ref nz, null, null, null, 0, ref c, vid, vid);
             // Adds SOS memberships to the linear count, which again comes back negated from a
@@ -1797,7 +1798,7 @@ namespace SolverFoundation.Plugin.Cplex
                 double val = num.GetSignedDouble();
                 Item row = getItem(vidRow);
                 Item var = getItem(vidVar);
-                if (row.type == Type.Row)
+                if (row.type == Type.Row || row.type == Type.ConicRow)
                     call(CplexStubs.CPXchgcoef(_env, _lp, row.cid[0], var.cid[0], val));
                 else if (row.type == Type.SOS)
                     row.sos.setCoef(this, vidVar, num.GetSignedDouble());
@@ -1912,7 +1913,7 @@ namespace SolverFoundation.Plugin.Cplex
 
         public LinearResult LpResult
         {
-            get { return Result; }
+            get { return _LPresult; }
         }
 
         public Rational MipBestBound
@@ -2034,7 +2035,7 @@ namespace SolverFoundation.Plugin.Cplex
         {
             get
             {
-                if (Result != LinearResult.Invalid)
+                if (Result != LinearResult.Invalid && _solvedGoals.Length > 0)
                 {
                     Rational nn = GetSolutionValue(0);
                     return nn.ToDouble();
@@ -2079,7 +2080,7 @@ namespace SolverFoundation.Plugin.Cplex
         {
             if (parameters.GetType() != typeof(CplexParams))
             {
-                oldParams = new CplexParams((CplexParams)parameters);
+                oldParams = parameters is CplexParams ? new CplexParams((CplexParams)parameters) : new CplexParams(parameters.QueryAbort);
             }
             else
             {

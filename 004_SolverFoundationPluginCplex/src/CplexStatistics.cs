@@ -11,9 +11,8 @@ namespace SolverFoundation.Plugin.Cplex {
 
 		public CplexStatistics(CplexSolver cplex) {
 			this.itcnt = cplex.IterationCount;
-			// Primal is the value of goal 0, so building this object requires at least one solved
-			// goal.
-			this.obj = cplex.GetSolutionValue(0).ToDouble();
+			// Primal is the value of goal 0, or NaN when no goal was solved.
+			this.obj = cplex.Primal;
 			this.nrows = cplex.RowCount;
 			this.ncols = cplex.VariableCount;
 		}

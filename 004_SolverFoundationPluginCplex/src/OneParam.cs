@@ -39,9 +39,9 @@ namespace SolverFoundation.Plugin.Cplex {
 			int[] b = new int[1];
 			result = b;
 			ILOG.CPLEX.CplexStubs.CPXgetparamtype(env, id, result);
-			// A CPLEX type code of 1 means integer and 2 means double. Any other code is read as a
-			// string.
-			if (result[0] == 1) { 
+			// A CPLEX type code of 1 (or 4, a 64-bit integer) means integer and 2 means double. Any
+			// other code is read as a string.
+			if (result[0] == 1 || result[0] == 4) { 
 				t = 0;
 				ILOG.CPLEX.CplexStubs.CPXgetintparam(env, id, ref t);
 				val = t;
