@@ -289,6 +289,7 @@ namespace finalCode
                         co[i] = 0;
                     csm.SetNormalization(dy);
                     csm.Solvedual(dy, co);
+                    cu = csm.vu;
                     csm.dual.Remove(csm.ueqn);
                     csm.dual.Remove(csm.obj2);
                     while (fu)

@@ -49,6 +49,7 @@ namespace finalCode
                }
                 count++;
             }
+            sr.Close();
         }
 
         public double[,] mymat()

@@ -77,6 +77,7 @@ namespace finalCode
                 rands[counter] = Convert.ToDouble(nums);
                 counter++;
             }
+            srn.Close();
             if (wrcuts)
             {
                 this.swc = new StreamWriter(@"C:\RunResults\\" + dataFile + "_cbcuts.txt", true);
@@ -84,166 +85,172 @@ namespace finalCode
 
             }
 
-            sw.WriteLine(dataFile);
-
-            rs = new ReadSubmatrix(dataFile);
-            redata = new ReadData(dataFile);
-            rs.RemoveRect();
-
-            fb = new FindBBoxes(dataFile);
-            fb.FBBoxes(rs.myMatrix());
-
-            fullModel = new ILOG.CPLEX.Cplex();
-            master = new ILOG.CPLEX.Cplex();
-            subproblem = new ILOG.CPLEX.Cplex();
-            xModel = new ILOG.CPLEX.Cplex();
-            dual = new ILOG.CPLEX.Cplex();
-            fullModel.SetWarning(null);
-            master.SetWarning(null);
-            subproblem.SetOut(null);
-            subproblem.SetWarning(null);
-            xModel.SetOut(null);
-            dual.SetOut(null);
-            dual.SetWarning(null);
-
-            // smatrix and clist are pristine copies. The heuristics subtract from rs.myMatrix()
-            // and rebuild the rectangle list, then restore both from these copies.
-            smatrix = (double[,])rs.myMatrix().Clone();
-            clist = new System.Collections.Generic.List<Rectangle>();
-            for (int j = 0; j < rs.ListOfRectangles().Count; j++)
+            try
             {
-                clist.Add(rs.ListOfRectangles()[j].Clone());
-            }
+                sw.WriteLine(dataFile);
 
+                rs = new ReadSubmatrix(dataFile);
+                redata = new ReadData(dataFile);
+                rs.RemoveRect();
 
-            l = 0;  // number of nonzero entries
-            for (int i = 0; i < rs.rownum; i++)
-            {
-                for (int j = 0; j < rs.colnum; j++)
+                fb = new FindBBoxes(dataFile);
+                fb.FBBoxes(rs.myMatrix());
+
+                fullModel = new ILOG.CPLEX.Cplex();
+                master = new ILOG.CPLEX.Cplex();
+                subproblem = new ILOG.CPLEX.Cplex();
+                xModel = new ILOG.CPLEX.Cplex();
+                dual = new ILOG.CPLEX.Cplex();
+                fullModel.SetWarning(null);
+                master.SetWarning(null);
+                subproblem.SetOut(null);
+                subproblem.SetWarning(null);
+                xModel.SetOut(null);
+                dual.SetOut(null);
+                dual.SetWarning(null);
+
+                // smatrix and clist are pristine copies. The heuristics subtract from rs.myMatrix()
+                // and rebuild the rectangle list, then restore both from these copies.
+                smatrix = (double[,])rs.myMatrix().Clone();
+                clist = new System.Collections.Generic.List<Rectangle>();
+                for (int j = 0; j < rs.ListOfRectangles().Count; j++)
                 {
-                    if (rs.myMatrix()[i, j] != 0) l++;
+                    clist.Add(rs.ListOfRectangles()[j].Clone());
                 }
-            }
 
-            // The first l entries score the coverage equalities and the rest score the
-            // per-rectangle upper bounds. The 100000 versus 1 weighting tells RefineConflict to
-            // keep the coverage rows and blame the bounds that switch rectangles off.
-            prefs = new double[l + rs.ListOfRectangles().Count];
-            for (int h = 0; h < l; h++)
+
+                l = 0;  // number of nonzero entries
+                for (int i = 0; i < rs.rownum; i++)
+                {
+                    for (int j = 0; j < rs.colnum; j++)
+                    {
+                        if (rs.myMatrix()[i, j] != 0) l++;
+                    }
+                }
+
+                // The first l entries score the coverage equalities and the rest score the
+                // per-rectangle upper bounds. The 100000 versus 1 weighting tells RefineConflict to
+                // keep the coverage rows and blame the bounds that switch rectangles off.
+                prefs = new double[l + rs.ListOfRectangles().Count];
+                for (int h = 0; h < l; h++)
+                {
+                    prefs[h] = 100000;
+                }
+                for (int i = l; i < (l + rs.ListOfRectangles().Count); i++)
+                {
+                    prefs[i] = 1;
+                }
+
+
+                y = new INumVar[rs.ListOfRectangles().Count];
+                x = new INumVar[rs.ListOfRectangles().Count];
+                w = new INumVar[rs.ListOfRectangles().Count];
+                u = new INumVar[rs.ListOfRectangles().Count + l];
+
+                teqn = new IConstraint[rs.ListOfRectangles().Count];
+
+                zeqn = new IConstraint[fb.numb];
+                eeqn = new IConstraint[l];
+                yeqn = new IConstraint[fb.numb];
+                xeqn = new IConstraint[l + rs.ListOfRectangles().Count];
+                aggeqn = new System.Collections.Generic.List<IConstraint>();
+                fmaggeqn = new System.Collections.Generic.List<IConstraint>();
+                weqn = new IConstraint[l];
+                eqn = new IConstraint[rs.ListOfRectangles().Count];
+                ueqn = new IConstraint[1];
+
+                vz = new double[rs.ListOfRectangles().Count];
+                vt = new double[rs.ListOfRectangles().Count];
+                vy = new double[rs.ListOfRectangles().Count];
+                vx = new double[rs.ListOfRectangles().Count];
+                sy = new double[rs.ListOfRectangles().Count];
+                vu = new double[rs.ListOfRectangles().Count + l];
+
+
+                for (int j = 0; j < rs.ListOfRectangles().Count; ++j)
+                {
+                    y[j] = master.NumVar(0, 1, NumVarType.Bool);
+                    y[j].Name = "y(" + j + ")";
+                }
+                for (int j = 0; j < rs.ListOfRectangles().Count; ++j)
+                {
+                    x[j] = subproblem.NumVar(0, double.MaxValue, NumVarType.Float);
+                    x[j].Name = "x(" + j + ")";
+                }
+                for (int j = 0; j < rs.ListOfRectangles().Count; ++j)
+                {
+                    w[j] = xModel.NumVar(0, (rs.ListOfRectangles()[j].Minimum()), NumVarType.Float);
+                    w[j].Name = "w(" + j + ")";
+                }
+                for (int j = 0; j < l; ++j)
+                {
+                    u[j] = dual.NumVar(double.MinValue, double.MaxValue, NumVarType.Float);
+                    u[j].Name = "u(" + j + ")";
+                }
+                for (int j = l; j < rs.ListOfRectangles().Count + l; ++j)
+                {
+                    u[j] = dual.NumVar(0, double.MaxValue, NumVarType.Float);
+                    u[j].Name = "u(" + j + ")";
+                }
+
+                Daihu2Used = dh2;
+                GHUsed = ghusd;
+                OriginalModel = OrM;
+                OrModelBBox = OrMBBox;
+                OrModelAgg = OrMA;
+                masterBBox = mBBx;
+                masterAgg = mag;
+                DualModelUsed = dualusd;
+                RefConflictUsed = refc;
+
+                SetfullModel();
+                Setmaster(dataFile);
+                Setsubproblem();
+                SetxModel();
+                Setdual();
+
+                botpModel();
+
+                if (GHUsed)
+                {
+                    hr = new greedyHeu(dataFile);
+                    fs = hr.r;
+                    // The heuristic's 0/1 vector is handed to the master as a starting solution before
+                    // the solve. It is only used when the master path runs.
+                    master.SetVectors(hr.qy, null, y, null, null, null);
+                }
+                else if (Daihu2Used)
+                {
+                    dhh = new daihu2(dataFile);
+                    fs = dhh.r;
+                    master.SetVectors(dhh.qy, null, y, null, null, null);
+                }
+
+                if (OriginalModel)
+                {
+                    fullModel.SetParam(Cplex.DoubleParam.TiLim, 1800);
+                    SolvefullModel();
+                }
+                else
+                {
+                    master.SetParam(Cplex.DoubleParam.TiLim, 1800);
+                    Solvemaster();
+                    // UB, LB and gap are read after the solve. GetObjValue throws if no incumbent was
+                    // found within the 1800-second limit.
+                    UB = master.GetObjValue();
+                    LB = master.BestObjValue;
+                    gap = master.MIPRelativeGap;
+                }
+
+                WriteResults();
+                WriteStopWatch();
+            }
+            finally
             {
-                prefs[h] = 100000;
+                sw.Close();
+                if (wrcuts)
+                    swc.Close();
             }
-            for (int i = l; i < (l + rs.ListOfRectangles().Count); i++)
-            {
-                prefs[i] = 1;
-            }
-
-
-            y = new INumVar[rs.ListOfRectangles().Count];
-            x = new INumVar[rs.ListOfRectangles().Count];
-            w = new INumVar[rs.ListOfRectangles().Count];
-            u = new INumVar[rs.ListOfRectangles().Count + l];
-
-            teqn = new IConstraint[rs.ListOfRectangles().Count];
-
-            zeqn = new IConstraint[fb.numb];
-            eeqn = new IConstraint[l];
-            yeqn = new IConstraint[fb.numb];
-            xeqn = new IConstraint[l + rs.ListOfRectangles().Count];
-            aggeqn = new System.Collections.Generic.List<IConstraint>();
-            fmaggeqn = new System.Collections.Generic.List<IConstraint>();
-            weqn = new IConstraint[l];
-            eqn = new IConstraint[rs.ListOfRectangles().Count];
-            ueqn = new IConstraint[1];
-
-            vz = new double[rs.ListOfRectangles().Count];
-            vt = new double[rs.ListOfRectangles().Count];
-            vy = new double[rs.ListOfRectangles().Count];
-            vx = new double[rs.ListOfRectangles().Count];
-            sy = new double[rs.ListOfRectangles().Count];
-            vu = new double[rs.ListOfRectangles().Count + l];
-
-
-            for (int j = 0; j < rs.ListOfRectangles().Count; ++j)
-            {
-                y[j] = master.NumVar(0, 1, NumVarType.Bool);
-                y[j].Name = "y(" + j + ")";
-            }
-            for (int j = 0; j < rs.ListOfRectangles().Count; ++j)
-            {
-                x[j] = subproblem.NumVar(0, double.MaxValue, NumVarType.Float);
-                x[j].Name = "x(" + j + ")";
-            }
-            for (int j = 0; j < rs.ListOfRectangles().Count; ++j)
-            {
-                w[j] = xModel.NumVar(0, (rs.ListOfRectangles()[j].Minimum()), NumVarType.Float);
-                w[j].Name = "w(" + j + ")";
-            }
-            for (int j = 0; j < l; ++j)
-            {
-                u[j] = dual.NumVar(double.MinValue, double.MaxValue, NumVarType.Float);
-                u[j].Name = "u(" + j + ")";
-            }
-            for (int j = l; j < rs.ListOfRectangles().Count + l; ++j)
-            {
-                u[j] = dual.NumVar(0, double.MaxValue, NumVarType.Float);
-                u[j].Name = "u(" + j + ")";
-            }
-
-            Daihu2Used = dh2;
-            GHUsed = ghusd;
-            OriginalModel = OrM;
-            OrModelBBox = OrMBBox;
-            OrModelAgg = OrMA;
-            masterBBox = mBBx;
-            masterAgg = mag;
-            DualModelUsed = dualusd;
-            RefConflictUsed = refc;
-
-            SetfullModel();
-            Setmaster(dataFile);
-            Setsubproblem();
-            SetxModel();
-            Setdual();
-
-            botpModel();
-
-            if (GHUsed)
-            {
-                hr = new greedyHeu(dataFile);
-                fs = hr.r;
-                // The heuristic's 0/1 vector is handed to the master as a starting solution before
-                // the solve. It is only used when the master path runs.
-                master.SetVectors(hr.qy, null, y, null, null, null);
-            }
-            else if (Daihu2Used)
-            {
-                dhh = new daihu2(dataFile);
-                fs = dhh.r;
-                master.SetVectors(dhh.qy, null, y, null, null, null);
-            }
-
-            if (OriginalModel)
-            {
-                fullModel.SetParam(Cplex.DoubleParam.TiLim, 1800);
-                SolvefullModel();
-            }
-            else
-            {
-                master.SetParam(Cplex.DoubleParam.TiLim, 1800);
-                Solvemaster();
-                // UB, LB and gap are read after the solve. GetObjValue throws if no incumbent was
-                // found within the 1800-second limit.
-                UB = master.GetObjValue();
-                LB = master.BestObjValue;
-                gap = master.MIPRelativeGap;
-            }
-
-            WriteResults();
-            WriteStopWatch();
-            sw.Close();
-            if (wrcuts)
-                swc.Close();
         }
 
         public void WriteStopWatch()
@@ -274,7 +281,8 @@ namespace finalCode
             sw.WriteLine(elapsedTime2);
             sw.WriteLine();
 
-            // This closes sw. The constructor's later sw.Close() is then a second close.
+            // This closes sw. The constructor's sw.Close() in its finally block is then a second
+            // close.
             sw.Close();
         }
 
