@@ -32,7 +32,7 @@ namespace finalCode
         {
             // Calls the typed Clone so that both interfaces return an independent copy of the
             // fields.
-            return ((BoundingBox)this.Clone()); // this calls the custome clone clarified below this function
+            return this.Clone(); // this calls the custome clone clarified below this function
         }
 
         /// <summary>

@@ -269,11 +269,11 @@ namespace finalCode
 		{	
 			for (int i = 0; i < rectangles.Count; i++)
 			{	
-				int state = rectangles[i].sbmofrect.GetLength(0);
-				int government = rectangles[i].sbmofrect.GetLength(1);  
+				int row = rectangles[i].sbmofrect.GetLength(0);
+				int col = rectangles[i].sbmofrect.GetLength(1);  
 				// Example: a 2x3 block with minimum 4 gets size 6 and index 24.
-				rectangles[i].indexofrect = state * government * rectangles[i].minofrect;
-				rectangles[i].size = state * government;
+				rectangles[i].indexofrect = row * col * rectangles[i].minofrect;
+				rectangles[i].size = row * col;
 			}
 		}
 		#endregion

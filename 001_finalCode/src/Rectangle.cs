@@ -61,10 +61,10 @@ namespace finalCode
 		#region index of each rectangle
 		public void Index()
 		{
-			int state= (xf-xi+1);
-			int government =(yf-yi+1);
-				size= state*government;
-				indexofrect= state*government* minofrect;
+			int row= (xf-xi+1);
+			int col =(yf-yi+1);
+				size= row*col;
+				indexofrect= row*col* minofrect;
 		}
 		#endregion
 		
@@ -75,9 +75,9 @@ namespace finalCode
 		    sbmofrect= new double [(xf-xi+1),(yf-yi+1)];
 			int p= 0;
 			int q= 0;
-			for (int i =(int)xi; i<=(int)xf;p=p+1, i=i+1)
+			for (int i =xi; i<=xf;p=p+1, i=i+1)
 			{
-				for (int j =(int)yi; j<=(int)yf;q=q+1, j=j+1)
+				for (int j =yi; j<=yf;q=q+1, j=j+1)
 				{
 					sbmofrect[p,q] = read.mymat()[i,j];
 				}

@@ -181,10 +181,10 @@ namespace finalCode
                 #region Log of the UB, LB, and Gap
                 Console.WriteLine("UB: {0} ", UB);
                 Console.WriteLine("LB: {0}", LB);
-                Console.WriteLine("gap: {0}", (gap));
+                Console.WriteLine("gap: {0}", gap);
                 sw.WriteLine("UB: {0} ", UB);
                 sw.WriteLine("LB: {0}", LB);
-                sw.WriteLine("gap: {0}", (gap));
+                sw.WriteLine("gap: {0}", gap);
                 sw.WriteLine();
                 #endregion
             }
@@ -335,7 +335,7 @@ namespace finalCode
                             // Requires the weights t of the rectangles covering (i, j) to add up
                             // to exactly the cell value. This is the exact-sum condition of the
                             // model.
-                            es.AddTerm((double)rs.ListOfRectangles()[l].binMatrix()[i, j], t[l]);
+                            es.AddTerm(rs.ListOfRectangles()[l].binMatrix()[i, j], t[l]);
                         }
                         // q counts only the nonzero cells, so it indexes eeqn densely from 0 to l
                         // - 1.
