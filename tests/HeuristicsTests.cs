@@ -14,7 +14,7 @@ namespace Tests
         public void LagrangianRelaxationBoundsTheSample()
         {
             string dir = Run.NewDir();
-            string output = Run.Program("002_Heuristics", dir, "sample.txt");
+            string output = Run.Program("Heuristics", dir, "sample.txt");
             Match m = Regex.Match(output, @"UB: (\S+) and LB: (\S+)");
             Assert.Equal(4, double.Parse(m.Groups[1].Value));
             Assert.True(double.Parse(m.Groups[2].Value) <= 4);

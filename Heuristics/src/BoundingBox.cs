@@ -35,12 +35,12 @@ namespace Heuristics
         /// </summary>
         public BoundingBox Clone()
         {
-            BoundingBox bbeauty = new BoundingBox();
-            bbeauty.d = d;
-            bbeauty.l = l;
-            bbeauty.r = r;
-            bbeauty.u = u;
-            return bbeauty;
+            BoundingBox cloneBBox = new BoundingBox();
+            cloneBBox.d = d;
+            cloneBBox.l = l;
+            cloneBBox.r = r;
+            cloneBBox.u = u;
+            return cloneBBox;
         }
     }
 }

@@ -279,9 +279,9 @@ namespace Heuristics
             int d1 = down(m, n);
             // The constructor takes the bounds as (r, l, u, d), which differs from the order in
             // which they were computed.
-            BoundingBox bush1 = new BoundingBox(r1, l1, u1, d1);
+            BoundingBox bbox1 = new BoundingBox(r1, l1, u1, d1);
             matrix[m, n] = x;
-            return bush1;
+            return bbox1;
         }
         public BoundingBox BBoxFinder2(int m, int n)
         {
@@ -289,9 +289,9 @@ namespace Heuristics
             int u2 = up(m, n);
             int d2 = down(m, n);
             int l2 = left(m, n);
-            BoundingBox bush2 = new BoundingBox(r2, l2, u2, d2);
+            BoundingBox bbox2 = new BoundingBox(r2, l2, u2, d2);
             matrix[m, n] = x;
-            return bush2;
+            return bbox2;
         }
 
         public BoundingBox BBoxFinder3(int m, int n)
@@ -300,9 +300,9 @@ namespace Heuristics
             int l3 = left(m, n);
             int u3 = up(m, n);
             int d3 = down(m, n);
-            BoundingBox bush3 = new BoundingBox(r3, l3, u3, d3);
+            BoundingBox bbox3 = new BoundingBox(r3, l3, u3, d3);
             matrix[m, n] = x;
-            return bush3;
+            return bbox3;
         }
 
         public BoundingBox BBoxFinder4(int m, int n)
@@ -311,9 +311,9 @@ namespace Heuristics
             int l4 = left(m, n);
             int d4 = down(m, n);
             int u4 = up(m, n);
-            BoundingBox bush4 = new BoundingBox(r4, l4, u4, d4);
+            BoundingBox bbox4 = new BoundingBox(r4, l4, u4, d4);
             matrix[m, n] = x;
-            return bush4;
+            return bbox4;
         }
 
         public BoundingBox BBoxFinder5(int m, int n)
@@ -322,9 +322,9 @@ namespace Heuristics
             int d5 = down(m, n);
             int u5 = up(m, n);
             int l5 = left(m, n);
-            BoundingBox bush5 = new BoundingBox(r5, l5, u5, d5);
+            BoundingBox bbox5 = new BoundingBox(r5, l5, u5, d5);
             matrix[m, n] = x;
-            return bush5;
+            return bbox5;
         }
 
         public BoundingBox BBoxFinder6(int m, int n)
@@ -333,9 +333,9 @@ namespace Heuristics
             int d6 = down(m, n);
             int l6 = left(m, n);
             int u6 = up(m, n);
-            BoundingBox bush6 = new BoundingBox(r6, l6, u6, d6);
+            BoundingBox bbox6 = new BoundingBox(r6, l6, u6, d6);
             matrix[m, n] = x;
-            return bush6;
+            return bbox6;
         }
 
         public BoundingBox BBoxFinder7(int m, int n)
@@ -345,9 +345,9 @@ namespace Heuristics
             int l7 = left(m, n);
             int d7 = down(m, n);
 
-            BoundingBox bush7 = new BoundingBox(r7, l7, u7, d7);
+            BoundingBox bbox7 = new BoundingBox(r7, l7, u7, d7);
             matrix[m, n] = x;
-            return bush7;
+            return bbox7;
         }
 
         public BoundingBox BBoxFinder8(int m, int n)
@@ -357,9 +357,9 @@ namespace Heuristics
             int d8 = down(m, n);
             int l8 = left(m, n);
 
-            BoundingBox bush8 = new BoundingBox(r8, l8, u8, d8);
+            BoundingBox bbox8 = new BoundingBox(r8, l8, u8, d8);
             matrix[m, n] = x;
-            return bush8;
+            return bbox8;
         }
 
         public BoundingBox BBoxFinder9(int m, int n)
@@ -369,9 +369,9 @@ namespace Heuristics
             int r9 = right(m, n);
             int d9 = down(m, n);
 
-            BoundingBox bush9 = new BoundingBox(r9, l9, u9, d9);
+            BoundingBox bbox9 = new BoundingBox(r9, l9, u9, d9);
             matrix[m, n] = x;
-            return bush9;
+            return bbox9;
         }
 
         public BoundingBox BBoxFinder10(int m, int n)
@@ -381,9 +381,9 @@ namespace Heuristics
             int d10 = down(m, n);
             int r10 = right(m, n);
 
-            BoundingBox bush10 = new BoundingBox(r10, l10, u10, d10);
+            BoundingBox bbox10 = new BoundingBox(r10, l10, u10, d10);
             matrix[m, n] = x;
-            return bush10;
+            return bbox10;
         }
 
         public BoundingBox BBoxFinder11(int m, int n)
@@ -393,9 +393,9 @@ namespace Heuristics
             int r11 = right(m, n);
             int l11 = left(m, n);
 
-            BoundingBox bush11 = new BoundingBox(r11, l11, u11, d11);
+            BoundingBox bbox11 = new BoundingBox(r11, l11, u11, d11);
             matrix[m, n] = x;
-            return bush11;
+            return bbox11;
         }
 
         public BoundingBox BBoxFinder12(int m, int n)
@@ -405,9 +405,9 @@ namespace Heuristics
             int l12 = left(m, n);
             int r12 = right(m, n);
 
-            BoundingBox bush12 = new BoundingBox(r12, l12, u12, d12);
+            BoundingBox bbox12 = new BoundingBox(r12, l12, u12, d12);
             matrix[m, n] = x;
-            return bush12;
+            return bbox12;
         }
 
         public BoundingBox BBoxFinder13(int m, int n)
@@ -417,9 +417,9 @@ namespace Heuristics
             int u13 = up(m, n);
             int d13 = down(m, n);
 
-            BoundingBox bush13 = new BoundingBox(r13, l13, u13, d13);
+            BoundingBox bbox13 = new BoundingBox(r13, l13, u13, d13);
             matrix[m, n] = x;
-            return bush13;
+            return bbox13;
         }
 
         public BoundingBox BBoxFinder14(int m, int n)
@@ -429,9 +429,9 @@ namespace Heuristics
             int d14 = down(m, n);
             int u14 = up(m, n);
 
-            BoundingBox bush14 = new BoundingBox(r14, l14, u14, d14);
+            BoundingBox bbox14 = new BoundingBox(r14, l14, u14, d14);
             matrix[m, n] = x;
-            return bush14;
+            return bbox14;
         }
 
         public BoundingBox BBoxFinder15(int m, int n)
@@ -441,9 +441,9 @@ namespace Heuristics
             int r15 = right(m, n);
             int d15 = down(m, n);
 
-            BoundingBox bush15 = new BoundingBox(r15, l15, u15, d15);
+            BoundingBox bbox15 = new BoundingBox(r15, l15, u15, d15);
             matrix[m, n] = x;
-            return bush15;
+            return bbox15;
         }
 
         public BoundingBox BBoxFinder16(int m, int n)
@@ -453,9 +453,9 @@ namespace Heuristics
             int d16 = down(m, n);
             int r16 = right(m, n);
 
-            BoundingBox bush16 = new BoundingBox(r16, l16, u16, d16);
+            BoundingBox bbox16 = new BoundingBox(r16, l16, u16, d16);
             matrix[m, n] = x;
-            return bush16;
+            return bbox16;
         }
 
         public BoundingBox BBoxFinder17(int m, int n)
@@ -465,9 +465,9 @@ namespace Heuristics
             int r17 = right(m, n);
             int u17 = up(m, n);
 
-            BoundingBox bush17 = new BoundingBox(r17, l17, u17, d17);
+            BoundingBox bbox17 = new BoundingBox(r17, l17, u17, d17);
             matrix[m, n] = x;
-            return bush17;
+            return bbox17;
         }
 
         public BoundingBox BBoxFinder18(int m, int n)
@@ -477,9 +477,9 @@ namespace Heuristics
             int u18 = up(m, n);
             int r18 = right(m, n);
 
-            BoundingBox bush18 = new BoundingBox(r18, l18, u18, d18);
+            BoundingBox bbox18 = new BoundingBox(r18, l18, u18, d18);
             matrix[m, n] = x;
-            return bush18;
+            return bbox18;
         }
 
         public BoundingBox BBoxFinder19(int m, int n)
@@ -489,9 +489,9 @@ namespace Heuristics
             int u19 = up(m, n);
             int l19 = left(m, n);
 
-            BoundingBox bush19 = new BoundingBox(r19, l19, u19, d19);
+            BoundingBox bbox19 = new BoundingBox(r19, l19, u19, d19);
             matrix[m, n] = x;
-            return bush19;
+            return bbox19;
         }
 
         public BoundingBox BBoxFinder20(int m, int n)
@@ -501,9 +501,9 @@ namespace Heuristics
             int l20 = left(m, n);
             int u20 = up(m, n);
 
-            BoundingBox bush20 = new BoundingBox(r20, l20, u20, d20);
+            BoundingBox bbox20 = new BoundingBox(r20, l20, u20, d20);
             matrix[m, n] = x;
-            return bush20;
+            return bbox20;
         }
 
         public BoundingBox BBoxFinder21(int m, int n)
@@ -513,9 +513,9 @@ namespace Heuristics
             int r21 = right(m, n);
             int l21 = left(m, n);
 
-            BoundingBox bush21 = new BoundingBox(r21, l21, u21, d21);
+            BoundingBox bbox21 = new BoundingBox(r21, l21, u21, d21);
             matrix[m, n] = x;
-            return bush21;
+            return bbox21;
         }
 
         public BoundingBox BBoxFinder22(int m, int n)
@@ -525,9 +525,9 @@ namespace Heuristics
             int l22 = left(m, n);
             int r22 = right(m, n);
 
-            BoundingBox bush22 = new BoundingBox(r22, l22, u22, d22);
+            BoundingBox bbox22 = new BoundingBox(r22, l22, u22, d22);
             matrix[m, n] = x;
-            return bush22;
+            return bbox22;
         }
 
         public BoundingBox BBoxFinder23(int m, int n)
@@ -537,9 +537,9 @@ namespace Heuristics
             int r23 = right(m, n);
             int u23 = up(m, n);
 
-            BoundingBox bush23 = new BoundingBox(r23, l23, u23, d23);
+            BoundingBox bbox23 = new BoundingBox(r23, l23, u23, d23);
             matrix[m, n] = x;
-            return bush23;
+            return bbox23;
         }
 
         public BoundingBox BBoxFinder24(int m, int n)
@@ -549,9 +549,9 @@ namespace Heuristics
             int u24 = up(m, n);
             int r24 = right(m, n);
 
-            BoundingBox bush24 = new BoundingBox(r24, l24, u24, d24);
+            BoundingBox bbox24 = new BoundingBox(r24, l24, u24, d24);
             matrix[m, n] = x;
-            return bush24;
+            return bbox24;
         }
     }
 }

@@ -391,7 +391,7 @@ namespace Heuristics
             // Final feasibility LP using the best upper-bound selection: only chosen rectangles
             // may be used, each up to its minimum.
             Solvesubproblem2(by);
-            vx = ((Cplex)subproblem).GetValues(x);
+            vx = subproblem.GetValues(x);
             totalBOT = 0;
             for (int k = 0; k < rs.ListOfRectangles().Count; k++)
             {
@@ -553,7 +553,7 @@ namespace Heuristics
                 obj1 = master.AddMinimize(Master1, "# of rect");
                 master.Solve();
                 LBcounter += master.GetObjValue();
-                vy = ((Cplex)master).GetValues(y);
+                vy = master.GetValues(y);
                 // The objective is removed so the next iteration can add one with new multipliers.
                 master.Remove(obj1);
             }
@@ -592,7 +592,7 @@ namespace Heuristics
             obj2 = subproblem.AddMinimize(subproblem1, "total weight");
             subproblem.Solve();
             LBcounter += subproblem.GetObjValue();
-            vx = ((Cplex)subproblem).GetValues(x);
+            vx = subproblem.GetValues(x);
             FindUpperBound();
             subproblem.Remove(obj2);
         }

@@ -204,11 +204,11 @@ namespace Heuristics
         {
             for (int k = 0; k < rectangles.Count; k++)
             {
-                int z = rectangles.ElementAt(k).sbmofrect.GetLength(0);
-                int w = rectangles.ElementAt(k).sbmofrect.GetLength(1);
+                int row = rectangles.ElementAt(k).sbmofrect.GetLength(0);
+                int col = rectangles.ElementAt(k).sbmofrect.GetLength(1);
                 // sbmofrect's dimensions give the rectangle's height and width.
-                rectangles[k].indexofrect = z * w * rectangles[k].minofrect;
-                rectangles[k].size = z * w;
+                rectangles[k].indexofrect = row * col * rectangles[k].minofrect;
+                rectangles[k].size = row * col;
             }
         }
 

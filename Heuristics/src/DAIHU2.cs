@@ -71,7 +71,7 @@ namespace Heuristics
             // rounding from repeated subtraction.
             while (sum > 0.01)
             {
-                int bin = Int32.MaxValue;
+                int bv = Int32.MaxValue;
                 // Saved state so every trial subtraction below can be undone before the next
                 // candidate is tried.
                 rmatrix = (double[,])hrs.myMatrix().Clone();
@@ -99,20 +99,20 @@ namespace Heuristics
                         // Scores the trial by how many blocks the rest of the matrix would need;
                         // ComputeBlocks also changes the matrix and the rectangle list, hence the
                         // restore below.
-                        int blb = ComputeBlocks(hrs.myMatrix());
-                        if (blb < bin)
+                        int blockvalue = ComputeBlocks(hrs.myMatrix());
+                        if (blockvalue < bv)
                         {
                             brem = i;
-                            bin = blb;
+                            bv = blockvalue;
                         }
-                        else if (blb == bin)
+                        else if (blockvalue == bv)
                         {
                             // Ties go to the larger rectangle, since it removes more cells for the
                             // same block count.
                             if (clist[i].size > clist[brem].size)
                             {
                                 brem = i;
-                                bin = blb;
+                                bv = blockvalue;
                             }
                         }
                         // Undoes the trial: the matrix and the rectangle list must both return to

@@ -74,13 +74,13 @@ namespace Heuristics
                 // Beam-on time grows by the rectangle's minimum, the dose delivered through that
                 // opening.
                 bot = bot + hrs.ListOfRectangles()[indexBig].minofrect;
-                int bushx = hrs.ListOfRectangles().ElementAt(indexBig).xi;
-                int bushxf = hrs.ListOfRectangles().ElementAt(indexBig).xf;
-                int bushy = hrs.ListOfRectangles().ElementAt(indexBig).yi;
-                int bushyf = hrs.ListOfRectangles().ElementAt(indexBig).yf;
+                int xi = hrs.ListOfRectangles().ElementAt(indexBig).xi;
+                int xf = hrs.ListOfRectangles().ElementAt(indexBig).xf;
+                int yi = hrs.ListOfRectangles().ElementAt(indexBig).yi;
+                int yf = hrs.ListOfRectangles().ElementAt(indexBig).yf;
                 for (int i = 0; i < clonelist.Count; i++)
                 {
-                    if (clonelist[i].xi == bushx && clonelist[i].xf == bushxf && clonelist[i].yi == bushy && clonelist[i].yf == bushyf)
+                    if (clonelist[i].xi == xi && clonelist[i].xf == xf && clonelist[i].yi == yi && clonelist[i].yf == yf)
                     {
                         qy[i] = 1;
                     }
