@@ -12,7 +12,7 @@ namespace Tests
         public void CutsLeadTheMasterToTheTrueMinimum()
         {
             string dir = Run.NewDir();
-            string output = Run.Program("003_DefaultCBC", dir, "sample.txt");
+            string output = Run.Program("DefaultCBC", dir, "sample.txt");
             Assert.Contains("UB: 4\n", output);
             Assert.Contains("LB: 4\n", output);
             Assert.Contains("feasible solution counter: 1", output);
@@ -20,7 +20,7 @@ namespace Tests
             Assert.Contains("Time Elapsed: ", output);
             Assert.Contains("UB: 4", Run.Result(dir, @"C:\RunResults\\defcbc_Results.txt"));
             Assert.StartsWith("sample.txt", Run.Result(dir, @"C:\RunResults\defcbc_st.txt"));
-            Assert.Contains("UB: 4\n", Run.Program("003_DefaultCBC", Run.NewDir(Run.Sample + "\n\n"), "sample.txt"));
+            Assert.Contains("UB: 4\n", Run.Program("DefaultCBC", Run.NewDir(Run.Sample + "\n\n"), "sample.txt"));
         }
 
         [Fact]

@@ -138,7 +138,7 @@ namespace DefaultCBC
 				}
 				for (int j = this.l; j < this.rs.ListOfRectangles().Count + this.l; j++)
 				{
-					this.u[j] = ((ILOG.CPLEX.CplexModeler) this.dual).NumVar(0.0, double.MaxValue, ILOG.Concert.NumVarType.Float);
+					this.u[j] = this.dual.NumVar(0.0, double.MaxValue, ILOG.Concert.NumVarType.Float);
 					this.u[j].Name = "u(" + j + ")";
 				}
 				// The order matters: Setdual indexes u, and Setsubproblem fills xeqn[0..l) before
@@ -174,7 +174,7 @@ namespace DefaultCBC
 		public void Setmaster()
 		{
 			this.yeqnum = 0;
-			int num = 0;
+			int covering = 0;
 			ILOG.Concert.ILinearNumExpr linearNumExpr = this.master.LinearNumExpr();
 			for (int i = 0; i < this.rs.rownum; i++)
 			{
@@ -185,19 +185,19 @@ namespace DefaultCBC
 						for (int k = 0; k < this.fb.matrixofBBoxList[i, j].Count; k++)
 						{
 							this.box = (BoundingBox)this.fb.matrixofBBoxList[i, j][k];
-							num = 0;
+							covering = 0;
 							// This local l shadows the field l, so the field is untouched here.
 							for (int l = 0; l < this.rs.ListOfRectangles().Count; l++)
 							{
 								if (this.rs.ListOfRectangles()[l].checkBBox1(this.box) && this.rs.ListOfRectangles()[l].checkBBox2(i, j))
 								{
 									linearNumExpr.AddTerm(1.0, this.y[l]);
-									num++;
+									covering++;
 								}
 							}
 							// A box that no rectangle matches adds no row, which would otherwise
 							// read 0 >= 1 and make the master infeasible.
-							if (num != 0)
+							if (covering != 0)
 							{
 								this.yeqn[this.yeqnum] = this.master.AddGe(linearNumExpr, 1.0);
 								this.yeqnum++;
@@ -213,48 +213,48 @@ namespace DefaultCBC
 				{
 					if (this.rs.myMatrix()[i, j] != 0.0)
 					{
-						// num2 becomes the smallest nonzero binMatrix*Minimum over the rectangles
+						// bigM becomes the smallest nonzero binMatrix*Minimum over the rectangles
 						// covering the cell. It starts at 20, so it is capped at 20.
-						double num2 = 20.0;
-						ILOG.Concert.ILinearNumExpr ilinearNumExpr = this.master.LinearNumExpr();
+						double bigM = 20.0;
+						ILOG.Concert.ILinearNumExpr aggregate = this.master.LinearNumExpr();
 						for (int k = 0; k < this.rs.ListOfRectangles().Count; k++)
 						{
-							if ((double)this.rs.ListOfRectangles()[k].binMatrix()[i, j] * this.rs.ListOfRectangles()[k].Minimum() < num2 && this.rs.ListOfRectangles()[k].binMatrix()[i, j] != 0)
+							if (this.rs.ListOfRectangles()[k].binMatrix()[i, j] * this.rs.ListOfRectangles()[k].Minimum() < bigM && this.rs.ListOfRectangles()[k].binMatrix()[i, j] != 0)
 							{
-								num2 = (double)this.rs.ListOfRectangles()[k].binMatrix()[i, j] * this.rs.ListOfRectangles()[k].Minimum();
+								bigM = this.rs.ListOfRectangles()[k].binMatrix()[i, j] * this.rs.ListOfRectangles()[k].Minimum();
 							}
 						}
-						// When value/num2 is fractional, the coefficients and right side are
-						// divided by num2 and rounded up. For example, with value 5, num2 2 and a
+						// When value/bigM is fractional, the coefficients and right side are
+						// divided by bigM and rounded up. For example, with value 5, bigM 2 and a
 						// coefficient of 3, the row is ceil(1.5)=2 per such rectangle against
 						// ceil(2.5)=3.
-						if (System.Math.Ceiling(this.rs.myMatrix()[i, j] / num2) - this.rs.myMatrix()[i, j] / num2 > 0.001)
+						if (System.Math.Ceiling(this.rs.myMatrix()[i, j] / bigM) - this.rs.myMatrix()[i, j] / bigM > 0.001)
 						{
 							for (int k = 0; k < this.rs.ListOfRectangles().Count; k++)
 							{
-								ilinearNumExpr.AddTerm(System.Math.Ceiling((double)this.rs.ListOfRectangles()[k].binMatrix()[i, j] * this.rs.ListOfRectangles()[k].Minimum() / num2), this.y[k]);
+								aggregate.AddTerm(System.Math.Ceiling(this.rs.ListOfRectangles()[k].binMatrix()[i, j] * this.rs.ListOfRectangles()[k].Minimum() / bigM), this.y[k]);
 							}
-							this.aggeqn.Add(this.master.AddGe(ilinearNumExpr, System.Math.Ceiling(this.rs.myMatrix()[i, j] / num2)));
+							this.aggeqn.Add(this.master.AddGe(aggregate, System.Math.Ceiling(this.rs.myMatrix()[i, j] / bigM)));
 						}
 						else
 						{
 							for (int k = 0; k < this.rs.ListOfRectangles().Count; k++)
 							{
-								ilinearNumExpr.AddTerm((double)this.rs.ListOfRectangles()[k].binMatrix()[i, j] * this.rs.ListOfRectangles()[k].Minimum(), this.y[k]);
+								aggregate.AddTerm(this.rs.ListOfRectangles()[k].binMatrix()[i, j] * this.rs.ListOfRectangles()[k].Minimum(), this.y[k]);
 							}
-							this.aggeqn.Add(this.master.AddGe(ilinearNumExpr, this.rs.myMatrix()[i, j]));
+							this.aggeqn.Add(this.master.AddGe(aggregate, this.rs.myMatrix()[i, j]));
 						}
 					}
 				}
 			}
-			ILOG.Concert.ILinearNumExpr ilinearNumExpr2 = this.master.LinearNumExpr();
+			ILOG.Concert.ILinearNumExpr selectedCount = this.master.LinearNumExpr();
 			for (int i = 0; i < this.rs.ListOfRectangles().Count; i++)
 			{
-				ilinearNumExpr2.AddTerm(1.0, this.y[i]);
+				selectedCount.AddTerm(1.0, this.y[i]);
 			}
 			// The objective is the number of rectangles selected, so master objective values are
 			// rectangle counts.
-			this.obj1 = this.master.AddMinimize(ilinearNumExpr2, "number of rectangles selected");
+			this.obj1 = this.master.AddMinimize(selectedCount, "number of rectangles selected");
 		}
 		public void Solvemaster()
 		{
@@ -277,7 +277,7 @@ namespace DefaultCBC
 						ILOG.Concert.ILinearNumExpr linearNumExpr = this.subproblem.LinearNumExpr();
 						for (int k = 0; k < this.rs.ListOfRectangles().Count; k++)
 						{
-							linearNumExpr.AddTerm((double)this.rs.ListOfRectangles()[k].binMatrix()[i, j], this.x[k]);
+							linearNumExpr.AddTerm(this.rs.ListOfRectangles()[k].binMatrix()[i, j], this.x[k]);
 						}
 						// The q-th row here matches the q-th nonzero cell in row-major order.
 						// SetNormalization and Setdual walk the cells in that same order.
@@ -318,7 +318,7 @@ namespace DefaultCBC
 			for (int i = 0; i < this.rs.ListOfRectangles().Count; i++)
 			{
 				ILOG.Concert.ILinearNumExpr linearNumExpr = this.dual.LinearNumExpr();
-				int num = 0;
+				int cell = 0;
 				for (int j = 0; j < this.rs.rownum; j++)
 				{
 					for (int k = 0; k < this.rs.colnum; k++)
@@ -327,15 +327,15 @@ namespace DefaultCBC
 						{
 							if (this.rs.ListOfRectangles()[i].binMatrix()[j, k] == 1)
 							{
-								linearNumExpr.AddTerm(1.0, this.u[num]);
+								linearNumExpr.AddTerm(1.0, this.u[cell]);
 							}
-							num++;
+							cell++;
 						}
 					}
 				}
 				linearNumExpr.AddTerm(1.0, this.u[i + this.l]);
 				// A zero upper bound keeps dual variables from leaving the model.
-				this.eqn[i] = ((ILOG.CPLEX.CplexModeler)this.dual).AddLe(0.0, linearNumExpr);
+				this.eqn[i] = this.dual.AddLe(0.0, linearNumExpr);
 			}
 		}
 		public void SetdualBounds(double[] cy)
@@ -364,7 +364,7 @@ namespace DefaultCBC
 		}
 		public void SetNormalization(double[] cy)
 		{
-			int num = 0;
+			int cell = 0;
 			ILOG.Concert.ILinearNumExpr linearNumExpr = this.dual.LinearNumExpr();
 			for (int i = 0; i < this.rs.rownum; i++)
 			{
@@ -376,8 +376,8 @@ namespace DefaultCBC
 						// Minimum times the bound dual of each selected rectangle, equals -1. This
 						// rules out the zero solution and makes any solution prove the current
 						// selection infeasible.
-						linearNumExpr.AddTerm(this.rs.myMatrix()[i, j], this.u[num]);
-						num++;
+						linearNumExpr.AddTerm(this.rs.myMatrix()[i, j], this.u[cell]);
+						cell++;
 					}
 				}
 			}
@@ -535,8 +535,8 @@ namespace DefaultCBC
 						// The normalization row and its objective are built for the current vy, so
 						// they are removed after use and rebuilt on the next infeasible pass.
 						this.FindDualCuts();
-						((ILOG.CPLEX.CplexModeler)this.dual).Remove(this.ueqn);
-						((ILOG.CPLEX.CplexModeler)this.dual).Remove(this.obj2);
+						this.dual.Remove(this.ueqn);
+						this.dual.Remove(this.obj2);
 						this.ReSetdualBounds();
 					}
 				}
@@ -561,7 +561,6 @@ namespace DefaultCBC
 		}
 		public void RefConflict()
 		{
-			int count = this.rs.ListOfRectangles().Count;
 			for (int i = 0; i < this.rs.ListOfRectangles().Count; i++)
 			{
                 // Fills the rectangle half of xeqn, from l on, with the current upper-bound
@@ -573,12 +572,12 @@ namespace DefaultCBC
 		}
 		public void AddConflictCuts()
 		{
-			int num = 0;
+			int selected = 0;
 			ILOG.Concert.ILinearNumExpr linearNumExpr = this.master.LinearNumExpr();
 			for (int i = this.l; i < this.l + this.rs.ListOfRectangles().Count; i++)
 			{
 				// A selected rectangle in the conflict gets -1 and an unselected one gets +1. The
-				// right side 1-num cuts off the exact current pattern on those rectangles: at
+				// right side 1-selected cuts off the exact current pattern on those rectangles: at
 				// least one must flip.
 				if (this.conflict[i] == ILOG.CPLEX.Cplex.ConflictStatus.Member)
 				{
@@ -588,12 +587,12 @@ namespace DefaultCBC
 					}
 					else
 					{
-						num++;
+						selected++;
 						linearNumExpr.AddTerm(-1.0, this.y[i - this.l]);
 					}
 				}
 			}
-			ILOG.Concert.IConstraint range = this.master.AddGe(linearNumExpr, 1 - num);
+			ILOG.Concert.IConstraint range = this.master.AddGe(linearNumExpr, 1 - selected);
 			this.master.AddCut(range);
 		}
 		public void AddDualCuts()
@@ -615,12 +614,12 @@ namespace DefaultCBC
 			this.master.AddCut(range);
 		}
 		/// <summary>
-		/// Cuts off exactly the current full selection vector. The row sum can reach Count-num only
-		/// when every y matches vy, and the bound is Count-1-num.
+		/// Cuts off exactly the current full selection vector. The row sum can reach
+		/// Count-unselected only when every y matches vy, and the bound is Count-1-unselected.
 		/// </summary>
 		public void AddTempCuts()
 		{
-			int num = 0;
+			int unselected = 0;
 			ILOG.Concert.ILinearNumExpr linearNumExpr = this.master.LinearNumExpr();
 			for (int i = this.l; i < this.l + this.rs.ListOfRectangles().Count; i++)
 			{
@@ -630,11 +629,11 @@ namespace DefaultCBC
 				}
 				else
 				{
-					num++;
+					unselected++;
 					linearNumExpr.AddTerm(-1.0, this.y[i - this.l]);
 				}
 			}
-			this.temp.Add(this.master.AddLe(linearNumExpr, (double)(this.rs.ListOfRectangles().Count - 1 - num)));
+			this.temp.Add(this.master.AddLe(linearNumExpr, this.rs.ListOfRectangles().Count - 1 - unselected));
 			this.master.AddCut(this.temp[this.tempc]);
 			this.tempc++;
 		}

@@ -69,23 +69,23 @@ internal class FindBBoxes
 			}
 		}
 		/// <summary>
-		/// Removes duplicates that have the same four sides and keeps the first occurrence. num is
+		/// Removes duplicates that have the same four sides and keeps the first occurrence. k is
 		/// not advanced after a removal, because the next item shifts into place.
 		/// </summary>
 		public void RemoveBBoxes(System.Collections.Generic.List<BoundingBox> list)
 		{
 			for (int i = 0; i < list.Count - 1; i++)
 			{
-				int num = i + 1;
-				while (num < list.Count)
+				int k = i + 1;
+				while (k < list.Count)
 				{
-					if (list[i].d == list[num].d && list[i].l == list[num].l && list[i].r == list[num].r && list[i].u == list[num].u)
+					if (list[i].d == list[k].d && list[i].l == list[k].l && list[i].r == list[k].r && list[i].u == list[k].u)
 					{
-						list.RemoveAt(num);
+						list.RemoveAt(k);
 					}
 					else
 					{
-						num++;
+						k++;
 					}
 				}
 			}
@@ -235,13 +235,12 @@ internal class FindBBoxes
 		}
 		public BoundingBox BBoxFinder1(int m, int n)
 		{
-			int d = this.right(m, n);
+			int r = this.right(m, n);
 			int u = this.up(m, n);
 			int l = this.left(m, n);
-			int d2 = this.down(m, n);
-			// The constructor arguments are the right, left, up and down results in that order,
-			// whatever the names of the local variables.
-			BoundingBox result = new BoundingBox(d, l, u, d2);
+			int d = this.down(m, n);
+			// The constructor arguments are the right, left, up and down results in that order.
+			BoundingBox result = new BoundingBox(r, l, u, d);
 			// Restores the probed cell, because each probe lowered it. Without this step the next
 			// finder would start from a reduced value.
 			this.matrix[m, n] = this.x;
@@ -249,51 +248,51 @@ internal class FindBBoxes
 		}
 		public BoundingBox BBoxFinder2(int m, int n)
 		{
-			int d = this.right(m, n);
+			int r = this.right(m, n);
 			int u = this.up(m, n);
-			int d2 = this.down(m, n);
+			int d = this.down(m, n);
 			int l = this.left(m, n);
-			BoundingBox result = new BoundingBox(d, l, u, d2);
+			BoundingBox result = new BoundingBox(r, l, u, d);
 			this.matrix[m, n] = this.x;
 			return result;
 		}
 		public BoundingBox BBoxFinder3(int m, int n)
 		{
-			int d = this.right(m, n);
+			int r = this.right(m, n);
 			int l = this.left(m, n);
 			int u = this.up(m, n);
-			int d2 = this.down(m, n);
-			BoundingBox result = new BoundingBox(d, l, u, d2);
+			int d = this.down(m, n);
+			BoundingBox result = new BoundingBox(r, l, u, d);
 			this.matrix[m, n] = this.x;
 			return result;
 		}
 		public BoundingBox BBoxFinder4(int m, int n)
 		{
-			int d = this.right(m, n);
+			int r = this.right(m, n);
 			int l = this.left(m, n);
-			int d2 = this.down(m, n);
+			int d = this.down(m, n);
 			int u = this.up(m, n);
-			BoundingBox result = new BoundingBox(d, l, u, d2);
+			BoundingBox result = new BoundingBox(r, l, u, d);
 			this.matrix[m, n] = this.x;
 			return result;
 		}
 		public BoundingBox BBoxFinder5(int m, int n)
 		{
-			int d = this.right(m, n);
-			int d2 = this.down(m, n);
+			int r = this.right(m, n);
+			int d = this.down(m, n);
 			int u = this.up(m, n);
 			int l = this.left(m, n);
-			BoundingBox result = new BoundingBox(d, l, u, d2);
+			BoundingBox result = new BoundingBox(r, l, u, d);
 			this.matrix[m, n] = this.x;
 			return result;
 		}
 		public BoundingBox BBoxFinder6(int m, int n)
 		{
-			int d = this.right(m, n);
-			int d2 = this.down(m, n);
+			int r = this.right(m, n);
+			int d = this.down(m, n);
 			int l = this.left(m, n);
 			int u = this.up(m, n);
-			BoundingBox result = new BoundingBox(d, l, u, d2);
+			BoundingBox result = new BoundingBox(r, l, u, d);
 			this.matrix[m, n] = this.x;
 			return result;
 		}
