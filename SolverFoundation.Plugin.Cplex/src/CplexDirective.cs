@@ -327,16 +327,16 @@ namespace SolverFoundation.Plugin.Cplex {
 			}
 		}
 
-		internal bool _infeasibiltiy = false;
+		internal bool _infeasibility = false;
 		/// <summary>
 		///  Gets or sets if the solver has to build the infeasibility report.
 		/// </summary>
 		public bool GetInfeasibility {
 			get {
-				return this._infeasibiltiy;
+				return this._infeasibility;
 			}
 			set {
-				this._infeasibiltiy = value;
+				this._infeasibility = value;
 			}
 		}
 
@@ -374,7 +374,7 @@ namespace SolverFoundation.Plugin.Cplex {
 			this.queryAbortFunction = cp.queryAbortFunction;
 			this.outputFunction = cp.outputFunction;
 			this._sensitivity = cp._sensitivity;
-			this._infeasibiltiy = cp._infeasibiltiy;
+			this._infeasibility = cp._infeasibility;
 			this._Advance = new OneParam(cp._Advance);
 			this.Barrier = new CplexBarrier(cp.Barrier);
 			this._ClockType = new OneParam(cp._ClockType);

@@ -243,11 +243,11 @@ namespace SolverFoundation.Plugin.Cplex
                     // coefficient -1 and the quadratic terms carry the stored values, so aux
                     // equals the quadratic expression at any feasible point.
                     cplex.call(CplexStubs.CPXaddqconstr(cplex._env, cplex._lp, 1, Count, 0.0, (int)'E', cid, coef, qvr, qvc, qval, null));
-                    int rof = cplex.getItem(rid[0]).cid[0];
+                    int row = cplex.getItem(rid[0]).cid[0];
                     // Links the owning row to the quadratic part by giving the aux column a
                     // coefficient of 1 in that row, so the row value becomes linear part plus
                     // quadratic part.
-                    cplex.call(CplexStubs.CPXchgcoef(cplex._env, cplex._lp, rof, cid[0], 1.0));
+                    cplex.call(CplexStubs.CPXchgcoef(cplex._env, cplex._lp, row, cid[0], 1.0));
                 }
             }
             public void uninstall() { cid[0] = -1; }
@@ -624,16 +624,16 @@ namespace SolverFoundation.Plugin.Cplex
         /// </summary>
         private void relaxGoal(Item goal)
         {
-            byte[] letter = { (byte)'L' }, lup = { (byte)'U' };
+            byte[] lower = { (byte)'L' }, upper = { (byte)'U' };
             if (!goal.ignore)
             {
-                call(CplexStubs.CPXchgbds(_env, _lp, 1, goal.vid, letter, goal.lb));
-                call(CplexStubs.CPXchgbds(_env, _lp, 1, goal.vid, lup, goal.ub));
+                call(CplexStubs.CPXchgbds(_env, _lp, 1, goal.vid, lower, goal.lb));
+                call(CplexStubs.CPXchgbds(_env, _lp, 1, goal.vid, upper, goal.ub));
             }
             else
             {
-                call(CplexStubs.CPXchgbds(_env, _lp, 1, goal.vid, letter, _neginf));
-                call(CplexStubs.CPXchgbds(_env, _lp, 1, goal.vid, lup, _inf));
+                call(CplexStubs.CPXchgbds(_env, _lp, 1, goal.vid, lower, _neginf));
+                call(CplexStubs.CPXchgbds(_env, _lp, 1, goal.vid, upper, _inf));
             }
         }
         /// <summary>
@@ -1765,9 +1765,9 @@ namespace SolverFoundation.Plugin.Cplex
                 item.ub[0] = 1e+20;
             else
                 item.ub[0] = numHi.GetSignedDouble();
-            byte[] letter = { (byte)'L' }, lup = { (byte)'U' };
-            call(CplexStubs.CPXchgbds(_env, _lp, 1, item.vid, letter, item.lb));
-            call(CplexStubs.CPXchgbds(_env, _lp, 1, item.vid, lup, item.ub));
+            byte[] lower = { (byte)'L' }, upper = { (byte)'U' };
+            call(CplexStubs.CPXchgbds(_env, _lp, 1, item.vid, lower, item.lb));
+            call(CplexStubs.CPXchgbds(_env, _lp, 1, item.vid, upper, item.ub));
         }
 
         public void SetCoefficient(int vidRow, Rational num, int vidVar1, int vidVar2)

@@ -32,12 +32,10 @@ namespace SolverFoundation.Plugin.Cplex {
 		}
 
 		internal void init(nint env) {
-			int[] result;
+			int[] result = new int[1];
 			int t;
 			double d;
 			string s;
-			int[] b = new int[1];
-			result = b;
 			ILOG.CPLEX.CplexStubs.CPXgetparamtype(env, id, result);
 			// A CPLEX type code of 1 (or 4, a 64-bit integer) means integer and 2 means double. Any
 			// other code is read as a string.
