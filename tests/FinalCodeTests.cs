@@ -25,7 +25,7 @@ namespace Tests
         public void RandomGenerateWritesNumbersAndTheirMean()
         {
             string dir = Run.NewDir(null);
-            string output = Run.Program("005_RandomGenerate", dir);
+            string output = Run.Program("RandomGenerate", dir);
             double[] numbers = File.ReadAllLines(Path.Combine(dir, @"C:\RunResults\\RandNums.txt")).Select(double.Parse).ToArray();
             Assert.Equal(100000, numbers.Length);
             Assert.All(numbers, n => Assert.True(n >= 0 && n < 1));
@@ -34,10 +34,10 @@ namespace Tests
         }
 
         [Fact]
-        public void BranchAndCutFromRandomNumbersOf005()
+        public void BranchAndCutFromRandomNumbersOfRandomGenerate()
         {
             string dir = Run.NewDir();
-            Run.Program("005_RandomGenerate", dir);
+            Run.Program("RandomGenerate", dir);
             File.Copy(Path.Combine(dir, @"C:\RunResults\\RandNums.txt"), Path.Combine(dir, @"C:\IMRT\\RandNums2.txt"));
             string output = Run.Program("006_finalCode", dir, "sample.txt");
             Assert.Contains("GreedyHeu: ", output);
