@@ -260,8 +260,7 @@ namespace finalCode
                         {
                             csm.RefConflict();
                             Add(MakeConflictCut(md, dy));
-                            var checkstop = csm.exdc;
-                            if (checkstop <= 20 && (increm == 5 || increm == 12 || increm == 20 || increm == 30 || increm == 45 || increm == 60))
+                            if (csm.exdc <= 20 && (increm == 5 || increm == 12 || increm == 20 || increm == 30 || increm == 45 || increm == 60))
                             {
                                 csm.exdc++;
                                 csm.SetNormalization(dy);

@@ -34,14 +34,14 @@ namespace finalCode
             {
                 for (int j = 0; j < crs.colnum; j++)
                 {
-                    // This writes the caller's grid through myMatrix(). The copy at 39 is taken
+                    // This writes the caller's grid through myMatrix(). The copy below is taken
                     // after this loop, so it sees these values.
                     crs.myMatrix()[i,j] = mymat[i, j];
                 }
             }
             matrixofBBoxList = new ArrayList[crs.rownum, crs.colnum];
             matrix = new double[crs.rownum, crs.colnum];
-            // This replaces the array allocated at 38. The scan helpers write into matrix[m,n], so
+            // This replaces the array allocated just above. The scan helpers write into matrix[m,n], so
             // they work on this copy and not on the array behind crs.
             matrix = (double[,])crs.myMatrix().Clone();
             // After this, crs keeps only rectangles whose minimum is nonzero.

@@ -12,16 +12,16 @@ namespace finalCode
         {
             String datafile = "data0.txt";
             // These flags are all passed to SolveModel, which sets up the optimisation run.
-            bool ZWMRQ = false;     //zero (and negative) weighted midrectangle objective function (don't have to do MR1 or MR2)
-            bool NMR = true;        //new midrectangle objective function
-            bool usecost = false;
-            bool sameInt = false;   //add new constraint
-            bool add_sols = false;  //add initial solution
-            bool priority = true;   //set cplex priority
-            bool cuts = true;       //add new cuts for cplex
-            bool symm = true;       //add symmetry breaking constraint
-            bool w_u = true;       //use w/u instead of m
-            bool riseyet = false;
+            bool daihu2Used = false;
+            bool ghUsed = true;
+            bool originalModel = false;
+            bool orModelBBox = false;
+            bool orModelAgg = false;
+            bool masterBBox = true;
+            bool masterAgg = true;
+            bool dualModelUsed = true;
+            bool refConflictUsed = true;
+            bool writeCuts = false;
 
             if (args.Length > 0)
             {
@@ -37,7 +37,7 @@ namespace finalCode
             // The timing covers building SolveModel for the given data file.
             try
             {
-                SolveModel newSolve = new SolveModel(datafile, ZWMRQ, NMR, usecost, sameInt, add_sols, priority, cuts, symm, w_u, riseyet);
+                SolveModel newSolve = new SolveModel(datafile, daihu2Used, ghUsed, originalModel, orModelBBox, orModelAgg, masterBBox, masterAgg, dualModelUsed, refConflictUsed, writeCuts);
             }
 
             catch (ILOG.Concert.Exception exc)

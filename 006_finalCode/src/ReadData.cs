@@ -6,7 +6,7 @@ namespace finalCode
     /// Holds one intensity matrix read from a tab-separated file whose first two lines give the row
     /// and column counts.
     /// </summary>
-    class ReadData:Object,ICloneable
+    class ReadData:ICloneable
     {
         private System.IO.StreamReader sr;
         private int row;

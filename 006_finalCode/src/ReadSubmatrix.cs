@@ -242,12 +242,12 @@ namespace finalCode
         {
             for (int k = 0; k < rectangles.Count; k++)
             {
-                int ii = rectangles.ElementAt(k).sbmofrect.GetLength(0);
-                int jj = rectangles.ElementAt(k).sbmofrect.GetLength(1);
+                int row = rectangles.ElementAt(k).sbmofrect.GetLength(0);
+                int col = rectangles.ElementAt(k).sbmofrect.GetLength(1);
 
                 // Example: a 2x3 rectangle with minimum 4 has index 24 and size 6.
-                rectangles[k].indexofrect = ii * jj * rectangles[k].minofrect;
-                rectangles[k].size = ii * jj;
+                rectangles[k].indexofrect = row * col * rectangles[k].minofrect;
+                rectangles[k].size = row * col;
             }
         }
         public void UpdateMax()

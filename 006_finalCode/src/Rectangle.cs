@@ -45,10 +45,10 @@ namespace finalCode
         /// </summary>
         public void Index()
         {
-            int n1 = (xf - xi) + 1;
-            int m1 = (yf - yi) + 1;
-            size = n1 * m1;
-            indexofrect = n1 * m1 * minofrect;
+            int row = (xf - xi) + 1;
+            int col = (yf - yi) + 1;
+            size = row * col;
+            indexofrect = row * col * minofrect;
         }
 
         /// <summary>

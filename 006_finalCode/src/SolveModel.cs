@@ -856,8 +856,6 @@ namespace finalCode
         {
             stopWatch2.Start();
 
-            int eqcount = rs.ListOfRectangles().Count;
-
             for (int i = 0; i < rs.ListOfRectangles().Count; i++)
             {
                 //constrain each variable
@@ -926,8 +924,7 @@ namespace finalCode
 
                 }
             }
-            int max = 0;
-            max = rs.FindMax();
+            int max = rs.FindMax();
 
             llist = new System.Collections.Generic.List<Rectangle>();
             for (int j = 0; j < rs.ListOfRectangles().Count; j++)
